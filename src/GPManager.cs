@@ -1,0 +1,33 @@
+#region Enums
+
+/// <summary>
+/// RESULT_OK is -1 and canceled is 0, so an unset value means canceled. The Games codes start at
+/// 10001.
+/// </summary>
+public enum GP_GamesActivityResultCodes : int 
+{
+    RESULT_OK = -1,
+    RESULT_CANCELED = 0,
+    RESULT_FIRST_USER = 1,
+    RESULT_RECONNECT_REQUIRED = 10001,
+    RESULT_SIGN_IN_FAILED = 10002,
+    RESULT_LICENSE_FAILED = 10003,
+    RESULT_APP_MISCONFIGURED = 10004,
+    RESULT_LEFT_ROOM = 10005,
+    RESULT_NETWORK_FAILURE = 10006,
+    RESULT_SEND_REQUEST_FAILED = 10007,
+    RESULT_INVALID_ROOM = 10008
+}
+
+public enum GPConnectionState : int
+{
+    /// <summary>
+    /// STATE_UNCONFIGURED is 0, the value before any state is set.
+    /// </summary>
+    STATE_UNCONFIGURED = 0,
+    STATE_DISCONNECTED = 1,
+    STATE_CONNECTING = 2,
+    STATE_CONNECTED = 3
+}
+
+#endregion

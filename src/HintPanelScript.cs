@@ -1,0 +1,90 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HintPanelScript : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject subscribeButtonObject;
+    [SerializeField]
+    private GameObject subscribedIconObject;
+    [SerializeField]
+    private Text oneTileHintText;
+    [SerializeField]
+    private Text threeTilesHintText;
+    int siblingIndexAtStart = 0;
+
+    private void Start()
+    {
+        siblingIndexAtStart = this.transform.GetSiblingIndex();
+    }
+
+    /// <summary>
+    /// This runs on every opening, so the button, icon and texts follow the current subscription
+    /// state. Subscribers get the hint texts without the video-ad wording, and everyone else also
+    /// sees the subscribe button.
+    /// </summary>
+    void OnEnable()
+    {
+        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+
+        string hintText1 = string.Empty;
+        string hintText2 = string.Empty;
+        if (CSharpSingleton<PlayerService>.Instance.Player.IsSubscribed)
+        {
+            this.subscribeButtonObject.SetActive(false);
+            this.subscribedIconObject.SetActive(true);
+
+            hintText1 = Localize.GetWord ("hints_popup_1tile_info02", "Place 1 Tile!");
+            hintText2 = Localize.GetWord ("hints_popup_3tile_info02", "Remove 3 random tiles!");
+        }
+        else
+        {
+            this.subscribeButtonObject.SetActive(true);
+            this.subscribedIconObject.SetActive(false);
+
+            hintText1 = Localize.GetWord ("hints_popup_1tile_info01", "Place 1 Tile! Just watch a video Ads.");
+            hintText2 = Localize.GetWord ("hints_popup_3tile_info01", "Remove 3 random tiles!\nJust watch a video ads.");
+        }
+
+        this.oneTileHintText.text = hintText1;
+        this.threeTilesHintText.text = hintText2;
+    }
+    
+    public void OnOneHintButtonClick()
+    {
+    }
+
+    public void OnThreeRandomHintButtonClick()
+    {
+    }
+
+    public void AskFriendAskButtonClick()
+    {
+        // The analytics event fires as soon as the share call returns, whatever its outcome.
+        MSP_FacebookShareScript.Instance.PostWithAuthCheck_Hint ();
+        // Analytics
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent ("Player taps ask a friend hint.", null);
+    }
+
+    /// <summary>
+    /// The state is set before the subscription panel is enabled, so it opens on the Subscription
+    /// view. This hint panel is then hidden.
+    /// </summary>
+    public void OnSubscribeButtonClicked()
+    {
+        UIManagerScript.Instance.subscriptionPanel.SetCurrentState (State.Subscription);
+        UIManagerScript.Instance.IsEnableSubscriptionPanel = true;
+        UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
+    }
+
+    public void OnCloseButtonClick()
+    {
+        // Panels compare backPanelName with their own name before reacting to Escape. This hands
+        // that role to GAMEPLAY_BACK.
+        UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
+        UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
+        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        // Analytics
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent ("Player taps cancel on hint screen.", null);
+    }
+}

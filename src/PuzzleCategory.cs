@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PuzzleCategory
+{
+    public string CategoryID;
+    public string CategoryName;
+}
