@@ -11,7 +11,7 @@ public class APIGetRemoteConfig : BaseAPI
     {
         get
         {
-            return "http://config.example:3000";
+            return GameConfig.remoteConfigServer;
         }
     }
 

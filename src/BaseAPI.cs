@@ -57,6 +57,11 @@ public abstract class BaseAPI
 
     public abstract Coroutine Send(Action callback);
 
+    public Coroutine Send()
+    {
+        return Send(null);
+    }
+
     public void AutoRetry(Action callback)
     {
         IsAutoRetry = true;

@@ -52,10 +52,66 @@ public class HintPanelScript : MonoBehaviour
     
     public void OnOneHintButtonClick()
     {
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.hints_1tile, null);
+        UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
+        UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
+        if (GridInteraction.Instance.GetHintCell() == null)
+        {
+            return;
+        }
+        // Subscribers get the tile at once; everyone else only after a finished ad.
+        System.Action placeTile = delegate
+        {
+            CellScript cell = GridInteraction.Instance.GetHintCell();
+            if (cell == null)
+            {
+                return;
+            }
+            GridInteraction.Instance.PlaceHintTile(cell);
+            PuzzleStateService.CurrentPuzzleState.hintOneLetterUseCount++;
+            AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_hint_one, 1f);
+            GameManagerScript.Instance.SaveGridPuzzleState();
+        };
+        if (CSharpSingleton<PlayerService>.Instance.Player.IsSubscribed)
+        {
+            placeTile();
+        }
+        else
+        {
+            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) placeTile(); }, "Hint");
+        }
     }
 
     public void OnThreeRandomHintButtonClick()
     {
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.hints_3tile, null);
+        UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
+        UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
+        if (GridInteraction.Instance.GetRemovableExtraKeys().Count == 0)
+        {
+            return;
+        }
+        System.Action removeKeys = delegate
+        {
+            GridWord word = GridInteraction.Instance.currentSelectedWord;
+            if (GridInteraction.Instance.GetRemovableExtraKeys().Count == 0)
+            {
+                return;
+            }
+            GridInteraction.Instance.RemoveExtraKeys(3);
+            word.hintThreeLettersUseCount++;
+            PuzzleStateService.CurrentPuzzleState.hintThreeLettersUseCount++;
+            AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_hint_three, 1f);
+            GameManagerScript.Instance.SaveGridPuzzleState();
+        };
+        if (CSharpSingleton<PlayerService>.Instance.Player.IsSubscribed)
+        {
+            removeKeys();
+        }
+        else
+        {
+            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) removeKeys(); }, "Hint");
+        }
     }
 
     public void AskFriendAskButtonClick()

@@ -84,8 +84,8 @@ public class NextEpisodePanelScript : MonoBehaviour
         StartCoroutine(downloadXML(puzzle.SeasonID, myEpisodeGrid.gameObject));
 
         // The success or failure media choice comes from PuzzleStateService.IsCompleted for the
-        // episode's season.
-        bool isComplete = PuzzleStateService.IsCompleted(puzzle.SeasonID);
+        // episode itself.
+        bool isComplete = PuzzleStateService.IsCompleted(puzzle.ID);
         if (PuzzleCategoryManager.Instance.isPlayingTodaysPuzzle) {
             homeOrNextText.text = Localize.GetWord (homeCSV, "HOME");
         } else {

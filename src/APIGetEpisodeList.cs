@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class APIGetEpisodeList : BaseAPI
+{
+    string seasonId;
+    public APIGetEpisodeList(string seasonId)
+    {
+        this.seasonId = seasonId;
+    }
+
+    protected override string ServerUrl
+    {
+        get
+        {
+            return GameConfig.CMSServer;
+        }
+    }
+
+    protected override string APIRoute
+    {
+        get
+        {
+            return "/api/get_episode_list";
+        }
+    }
+
+    public APIResponse Response { get; private set; }
+
+    protected override void ParseResonse(string response)
+    {
+        Response = JsonUtility.FromJson<APIResponse>(response);
+    }
+
+    public override Coroutine Send(Action callback)
+    {
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("SeasonID", seasonId);
+        return Get(parameters, callback);
+    }
+
+    [Serializable]
+    public class APIResponse
+    {
+        public string success;
+        public List<PuzzleMetadata> Data;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The subscription panel's tabs.
+/// </summary>
+public enum State
+{
+    SeasonPasses,
+    Subscription
+}

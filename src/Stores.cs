@@ -1,0 +1,4 @@
+// Named by `using Stores;` only (SubscriptionPanelScript); no type lives here.
+namespace Stores
+{
+}

@@ -1,0 +1,4 @@
+// Stands in for the DOTween library (DG.Tweening): src only names the namespace in `using`.
+namespace DG.Tweening
+{
+}
