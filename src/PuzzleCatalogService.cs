@@ -105,8 +105,6 @@ public class PuzzleCatalogService : CSharpSingleton<PuzzleCatalogService> {
 			catalog.todayPuzzles = request.Response.puzzles;
 			// The refresh time is stored as UTC; compare it against UTC now, not local time.
 			catalog.todayPuzzleRefreshTime = request.Response.refreshTime.ToDateTimeUTC();
-			LocalNotificationManager.Instance.Init();
-			LocalNotificationManager.Instance.SetDailyPuzzleNotification();
 
 			// Building list of titles and seasons that need to be loaded to properly display Today's puzzles
 			List<string> todayCategoryIds = new List<string>();
@@ -136,6 +134,8 @@ public class PuzzleCatalogService : CSharpSingleton<PuzzleCatalogService> {
 			// success.
 			Singleton<RequestManager>.Instance.StartCoroutines(titleCategoriesToFetch);
 			SaveToCache();
+			LocalNotificationManager.Instance.Init();
+			LocalNotificationManager.Instance.SetDailyPuzzleNotification();
 		}
 	}
 

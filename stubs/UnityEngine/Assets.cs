@@ -14,13 +14,11 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public TextureFormat format { get; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
         }
     }
 
@@ -28,10 +26,8 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
+            new Sprite { texture = texture, rect = rect };
     }
 
     public class TextAsset : Object

@@ -46,7 +46,6 @@ namespace UnityEngine
                 if (ReferenceEquals(c.owner, this) && c.routine == routine) Runtime.StopRoutine(c);
         }
         public void StopAllCoroutines() => Runtime.StopAll(this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void Advance()
         {

@@ -42,7 +42,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name, false);
             go.activeSelfValue = src.activeSelfValue;
             map[src] = go;
             map[src.transform] = go.transform;

@@ -31,10 +31,9 @@ namespace UnityEngine
         }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
-            var settings = new JsonLoadSettings();
             JToken token;
             using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Double })
-                token = JToken.ReadFrom(reader, settings);
+                token = JToken.ReadFrom(reader);
             if (!(token is JObject jo)) throw new ArgumentException("JSON parse error: the root is not an object.");
             ReadObject(jo, objectToOverwrite, 0);
         }

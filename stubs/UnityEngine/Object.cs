@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Runtime.ScheduleDestroy(obj, t);
         public static void DestroyObject(Object obj, float t = 0f) => Runtime.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -43,7 +42,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => Runtime.ActiveComponents<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Runtime.ActiveComponents<T>().ToArray();
     }
 
     public sealed class GameObject : Object
@@ -70,11 +68,8 @@ namespace UnityEngine
 
         public Transform transform => rectTransform;
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (rectTransform.parentT is null || rectTransform.parentT.go.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -118,8 +113,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go?.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -198,7 +191,6 @@ namespace UnityEngine
             Siblings.Insert(Math.Clamp(index, 0, Siblings.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public Transform Find(string path)
         {
             Transform t = this;

@@ -27,7 +27,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
     }
 
     public static class Application
@@ -96,8 +95,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue, JTokenType.Float);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Write(); }
-        public static void DeleteAll() { Prefs.Clear(); Write(); }
         public static void Save() { }
     }
 }

@@ -261,8 +261,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in all)
                     if (mb.live && mb.started && !mb.destroyed) Call(mb, "Update");
                 RunCoroutines();
-                foreach (MonoBehaviour mb in all)
-                    if (mb.live && mb.started && !mb.destroyed) Call(mb, "LateUpdate");
                 RunEndOfFrame();
                 FlushDestroys();
                 if (pendingScene != null)

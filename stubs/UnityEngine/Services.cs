@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public string currentState { get; private set; } = "";
+        string currentState = "";
         public string stateDescription =>
             string.Join(", ", new[] { currentState }.Concat(bools.Select(b => b.Key + "=" + (b.Value ? "true" : "false"))).Where(s => s != ""));
 
@@ -24,7 +24,6 @@ namespace UnityEngine
             bools[name] = value;
             EngineHost.Record("animator " + this.name + ": " + name + "=" + (value ? "true" : "false"));
         }
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             currentState = stateName;
@@ -38,7 +37,6 @@ namespace UnityEngine
         public AudioClip clip { get => clipValue; set => clipValue = value; }
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -148,17 +146,16 @@ namespace UnityEngine.Advertisements
     // The ad stand-in: ready once initialized; every ad is watched to the end.
     public static class Advertisement
     {
-        public static bool isInitialized { get; private set; }
-        public static void Initialize(string gameId, bool testMode) => isInitialized = true;
-        public static bool IsReady() => isInitialized;
-        public static bool IsReady(string placementId) => isInitialized;
+        static bool initialized;
+        public static void Initialize(string gameId, bool testMode) => initialized = true;
+        public static bool IsReady() => initialized;
         public static void Show(string placementId, ShowOptions showOptions)
         {
             EngineHost.Record("ad shown");
             Action<ShowResult> callback = showOptions?.resultCallback;
             if (callback != null) Runtime.nextFrame.Add(() => callback(ShowResult.Finished));
         }
-        internal static void Reset() => isInitialized = false;
+        internal static void Reset() => initialized = false;
     }
 }
 
@@ -195,9 +192,7 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => true;
         public bool hasReceipt => false;
-        public string receipt => null;
         public Product(ProductDefinition definition, ProductMetadata metadata)
         {
             this.definition = definition;

@@ -96,7 +96,15 @@ namespace UnityEngine
         public override bool keepWaiting => !done;
         public string error => done ? errorValue : null;
         public byte[] bytes => done ? bytesValue : Array.Empty<byte>();
-        public string text => done ? Encoding.UTF8.GetString(bytesValue) : "";
+        public string text
+        {
+            get
+            {
+                if (!done) return "";
+                bool bom = bytesValue.Length >= 3 && bytesValue[0] == 0xEF && bytesValue[1] == 0xBB && bytesValue[2] == 0xBF;
+                return bom ? Encoding.UTF8.GetString(bytesValue, 3, bytesValue.Length - 3) : Encoding.UTF8.GetString(bytesValue);
+            }
+        }
         public Dictionary<string, string> responseHeaders => done ? headersValue : new Dictionary<string, string>();
         public float progress => done ? 1f : 0f;
 

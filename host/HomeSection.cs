@@ -1,0 +1,9 @@
+namespace CrosswordHost
+{
+    public static class HomeSection
+    {
+        public static void Build(SceneParts scene)
+        {
+        }
+    }
+}

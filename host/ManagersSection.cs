@@ -1,0 +1,9 @@
+namespace CrosswordHost
+{
+    public static class ManagersSection
+    {
+        public static void Build(SceneParts scene)
+        {
+        }
+    }
+}
