@@ -33,5 +33,6 @@ namespace CrosswordHost
         public Transform Managers;
         public Transform Canvas;
         public UIManagerScript UI;
+        public Transform Screens; // HomeSection: first child of Canvas, holds the full-screen panels (popups come after it)
     }
 }

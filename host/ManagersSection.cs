@@ -1,9 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
 namespace CrosswordHost
 {
+    /// <summary>
+    /// The scene's manager objects: audio with its two sources and clips, the localization CSV,
+    /// the puzzle XML parsers, the preview-grid generator, ads, analytics, the player service
+    /// starter, the API data loader and the season-pass effects canvas.
+    /// </summary>
     public static class ManagersSection
     {
         public static void Build(SceneParts scene)
         {
+            Transform managers = scene.Managers;
+            Transform prefabs = Kit.Obj("ManagerPrefabs", managers, false).transform;
+
+            var audio = Kit.Add<AudioManager>("AudioManager", managers);
+            audio.gameObject.AddComponent<AudioSource>();
+            audio.gameObject.AddComponent<AudioSource>();
+            audio.menuLoop = new AudioClip("menuloop");
+            audio.inGameLoop = new AudioClip("ingameloop");
+            audio.clips = typeof(AUDIO_CLIP_NAMES).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Select(f => (string)f.GetValue(null)).Distinct().Select(n => new AudioClip(n)).ToArray();
+
+            var csv = Kit.Add<CSVParserScript>("CSVParser", managers);
+            csv.csvFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization.csv")));
+
+            Kit.Add<XmlParser>("XmlParser", managers);
+            Kit.Add<_UI_XmlParser>("UIXmlParser", managers);
+            var preview = Kit.Add<_UI_GridGenerator>("UIGridGenerator", managers);
+            preview.cellPrefab = Kit.Img("PreviewCell", prefabs).gameObject;
+
+            Kit.Add<UnityAdsManager>("UnityAdsManager", managers);
+            Kit.Add<UnityAnalyticManagerScript>("UnityAnalytics", managers);
+            Kit.Add<PlayerServiceInitializer>("PlayerServiceInitializer", managers);
+            Kit.Add<LoadApiDataManager>("LoadApiDataManager", managers);
+            EffectsCanvas(managers, prefabs);
+        }
+
+        /// <summary>The green season-pass counter that passes fly to after a purchase (hidden: alpha 0).</summary>
+        static void EffectsCanvas(Transform managers, Transform prefabs)
+        {
+            var effects = Kit.Add<UiEffectsCanvasManager>("UiEffectsCanvas", managers);
+            effects.gameObject.AddComponent<Canvas>();
+            var green = Kit.Add<CanvasGroup>("GreenPasses", effects.transform);
+            green.alpha = 0;
+            var icon = Kit.Img("GreenPassIcon", green.transform);
+            var amount = Kit.Label("GreenPassesAmount", green.transform);
+            var fly = Kit.Add<FlyedUiObject>("IconPass", prefabs);
+            Kit.Set(fly, "iconImage", fly.gameObject.AddComponent<Image>());
+            Kit.Set(effects, "greenObjectCanvasGroup", green);
+            Kit.Set(effects, "iconPassParent", effects.transform);
+            Kit.Set(effects, "iconPassPrefab", fly.gameObject);
+            Kit.Set(effects, "iconPassGreenTransform", icon.transform);
+            Kit.Set(effects, "passesAmountGreenText", amount);
+            Kit.Set(effects, "iconpassGreenAnimator", icon.gameObject.AddComponent<Animator>());
+            Kit.Set(effects, "textpassGreenAnimator", amount.gameObject.AddComponent<Animator>());
         }
     }
 }

@@ -224,7 +224,7 @@ public class GameManagerScript : MonoBehaviour
         keyObject.name = "Key_" + letter;
         keyObject.SetActive(true);
         keyObject.GetComponent<RectTransform>().anchoredPosition = position;
-        keyObject.GetComponentInChildren<Text>().text = letter;
+        keyObject.GetComponentInChildren<Text>(true).text = letter;
         InputKeyboardKey key = keyObject.GetComponent<InputKeyboardKey>();
         key.keyValue = letter;
         key.isDisable = false;
@@ -278,11 +278,11 @@ public class GameManagerScript : MonoBehaviour
         PuzzleStateService.SaveCurrentPuzzleState();
 
         float progress = cells.Count == 0 ? 0f : rightCells * 100f / cells.Count;
+        PuzzleStateService.SetProgress(state.puzzleId, progress);
         if (progress >= 100f)
         {
             PlayerPrefsX.SetBool("EpisodeCompleted_" + state.puzzleId, true);
         }
-        PuzzleStateService.SetProgress(state.puzzleId, progress);
         if (OnProgressChanged != null)
         {
             OnProgressChanged();

@@ -10,6 +10,6 @@ public class IAPService : CSharpSingleton<IAPService>
     /// </summary>
     public Product GetProduct(string productId)
     {
-        return null;
+        return CodelessIAPStoreListener.Instance.GetProduct(productId);
     }
 }

@@ -199,4 +199,13 @@ namespace UnityEngine.Purchasing
             this.metadata = metadata;
         }
     }
+
+    // The billing stand-in's store: the products it lists (the host lists them), none ever paid.
+    public class CodelessIAPStoreListener
+    {
+        readonly Dictionary<string, Product> products = new Dictionary<string, Product>();
+        public static CodelessIAPStoreListener Instance { get; } = new CodelessIAPStoreListener();
+        public void AddProduct(Product product) => products[product.definition.id] = product;
+        public Product GetProduct(string productID) => productID != null && products.TryGetValue(productID, out Product p) ? p : null;
+    }
 }
