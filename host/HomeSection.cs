@@ -21,6 +21,7 @@ namespace CrosswordHost
             BuildWelcome(scene);
             BuildSettings(scene);
             BuildSubscription(scene);
+            scene.Popups = Kit.Obj("Popups", scene.Canvas).transform;
             BuildRating(scene);
             BuildPurchasePanels(scene);
             BuildAlerts(scene);

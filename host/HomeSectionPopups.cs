@@ -70,8 +70,13 @@ namespace CrosswordHost
             Kit.Set(scene.UI, "subscriptionPanelLandscape", Frame("SubscriptionLandscape", t, "Store"));
             scene.UI.subscriptionPanelLandscape.SetActive(false);
 
-            Kit.Set(panel, "seasonPassesTab", Kit.Tog("SeasonPassesTab", t));
-            Kit.Set(panel, "subscriptionTab", Kit.Tog("SubscriptionTab", t));
+            var tabs = t.gameObject.AddComponent<ToggleGroup>();
+            foreach (var tab in new[] { "SeasonPassesTab", "SubscriptionTab" })
+            {
+                var toggle = Kit.Tog(tab, t);
+                toggle.group = tabs;
+                Kit.Set(panel, char.ToLower(tab[0]) + tab.Substring(1), toggle);
+            }
 
             var passes = Kit.Obj("SeasonPassesContent", t, false).transform;
             Kit.Label("SeasonPassesInfo", passes, "Unlock any season with a season pass.");

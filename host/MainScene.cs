@@ -34,5 +34,6 @@ namespace CrosswordHost
         public Transform Canvas;
         public UIManagerScript UI;
         public Transform Screens; // HomeSection: first child of Canvas, holds the full-screen panels (popups come after it)
+        public Transform Popups; // HomeSection: after the home menus, before rating/alerts/banner; PlaySection's popups go here
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 namespace CrosswordHost
@@ -40,6 +41,24 @@ namespace CrosswordHost
             Kit.Add<PlayerServiceInitializer>("PlayerServiceInitializer", managers);
             Kit.Add<LoadApiDataManager>("LoadApiDataManager", managers);
             EffectsCanvas(managers, prefabs);
+            StoreProducts();
+        }
+
+        /// <summary>What the billing stand-in's store lists, with prices; it never reports a purchase as paid.</summary>
+        static void StoreProducts()
+        {
+            Product("subscription_1month", ProductType.Subscription, "Monthly subscription", 4.99m);
+            Product("subscription_6months", ProductType.Subscription, "6 months subscription", 19.99m);
+            Product("subscription_1year", ProductType.Subscription, "Yearly subscription", 29.99m);
+            Product("season_passes_3", ProductType.Consumable, "3 season passes", 2.99m);
+            Product("season_passes_11", ProductType.Consumable, "11 season passes", 9.99m);
+            Product("season_passes_21", ProductType.Consumable, "21 season passes", 17.99m);
+        }
+
+        static void Product(string id, ProductType type, string title, decimal price)
+        {
+            var metadata = new ProductMetadata("$" + price.ToString(System.Globalization.CultureInfo.InvariantCulture), title, title, "USD", price);
+            CodelessIAPStoreListener.Instance.AddProduct(new Product(new ProductDefinition(id, type), metadata));
         }
 
         /// <summary>The green season-pass counter that passes fly to after a purchase (hidden: alpha 0).</summary>

@@ -24,7 +24,7 @@ namespace CrosswordHost
             grid.wordCompleteSprite = Kit.Blank("cell_word_complete");
             grid.cellNormalSprite = Kit.Blank("cell_normal");
 
-            Transform play = Kit.Obj("PlayArea", canvas, false).transform;
+            Transform play = Kit.Obj("PlayArea", scene.Screens, false).transform;
             game.playArea = play.gameObject;
             var title = Kit.Add<RectTransform>("TitlePanel", play);
             game.titleText = Kit.Label("Title", title);
@@ -49,15 +49,15 @@ namespace CrosswordHost
             orientation.TitlePanel = title;
             orientation.canvas = canvas.GetComponent<Canvas>();
 
-            ui.puzzleHintPanel = Kit.Obj("HintPanel", canvas, false);
+            ui.puzzleHintPanel = Kit.Obj("HintPanel", scene.Popups, false);
             ui.puzzleHintPanelPortrait = HintPanel("HintPortrait", ui.puzzleHintPanel.transform, true);
             ui.puzzleHintPanelLandscape = HintPanel("HintLandscape", ui.puzzleHintPanel.transform, false);
 
-            ui.nextEpisodePanel = Kit.Obj("NextEpisodePanel", canvas, false);
+            ui.nextEpisodePanel = Kit.Obj("NextEpisodePanel", scene.Popups, false);
             ui.nextEpisodePanelPortrait = NextEpisodePanel("NextEpisodePortrait", ui.nextEpisodePanel.transform, true, hint);
             ui.nextEpisodePanelLandscape = NextEpisodePanel("NextEpisodeLandscape", ui.nextEpisodePanel.transform, false, hint);
 
-            var complete = Kit.Add<SeasonCompletePanelScript>("SeasonCompletePanel", canvas, false);
+            var complete = Kit.Add<SeasonCompletePanelScript>("SeasonCompletePanel", scene.Popups, false);
             ui.seasonCompletePanel = complete.gameObject;
             complete.seasonImage = Kit.Img("SeasonImage", complete.transform);
             complete.seasonText = Kit.Label("SeasonText", complete.transform);

@@ -12,10 +12,9 @@ namespace CrosswordHost
     {
         public static void Build(SceneParts scene, Transform prefabs)
         {
-            Transform canvas = scene.Canvas;
             UIManagerScript ui = scene.UI;
 
-            var my = Kit.Add<MyPuzzlePanelScript>("MyPuzzlePanel", canvas, false);
+            var my = Kit.Add<MyPuzzlePanelScript>("MyPuzzlePanel", scene.Screens, false);
             ui.MyPuzzlePanel = my.gameObject;
             Kit.Label("Header", my.transform, "My Puzzles");
             my.gridLayout = List(my.transform, out my.scrollContent);
@@ -30,7 +29,7 @@ namespace CrosswordHost
             Nav(my.transform, my.OnBackButtonClick, my.OnSettingButtonClick, "StoreButton", my.OnPuzzleStoreButtonClick,
                 my.OnHomeButtonClick, my.OnResumeButtonClick, out my.homeButton, out my.resumeButton, out my.resumeButtonText);
 
-            var seasons = Kit.Add<MyPuzzleSeasonListPanel>("MyPuzzleSeasons", canvas, false);
+            var seasons = Kit.Add<MyPuzzleSeasonListPanel>("MyPuzzleSeasons", scene.Screens, false);
             ui.puzzleSeasonList = seasons.gameObject;
             seasons.seasonTitleText = Kit.Label("SeasonTitle", seasons.transform);
             seasons.gridLayout = List(seasons.transform, out seasons.scrollContent);
@@ -38,7 +37,7 @@ namespace CrosswordHost
             Nav(seasons.transform, seasons.OnBackButtonClick, seasons.OnSettingButtonClick, "StoreButton", seasons.OnPuzzleStoreButtonClick,
                 seasons.OnHomeButtonClick, seasons.OnResumeButtonClick, out seasons.homeButton, out seasons.resumeButton, out seasons.resumeButtonText);
 
-            var episodes = Kit.Add<MyPuzzleEpisodeListPanel>("MyPuzzleEpisodes", canvas, false);
+            var episodes = Kit.Add<MyPuzzleEpisodeListPanel>("MyPuzzleEpisodes", scene.Screens, false);
             ui.puzzleEpisodeListPanel = episodes.gameObject;
             episodes.subCategoryTitleText = Kit.Label("TitleName", episodes.transform);
             episodes.seasonTitleText = Kit.Label("SeasonTitle", episodes.transform);
@@ -47,7 +46,7 @@ namespace CrosswordHost
             Nav(episodes.transform, episodes.OnBackButtonClick, episodes.OnSettingButtonClick, "StoreButton", episodes.OnPuzzleStoreButtonClick,
                 episodes.OnHomeButtonClick, episodes.OnResumeButtonClick, out episodes.homeButton, out episodes.resumeButton, out episodes.resumeButtonText);
 
-            var store = Kit.Add<PuzzleStorePanelScript>("StorePanel", canvas, false);
+            var store = Kit.Add<PuzzleStorePanelScript>("StorePanel", scene.Screens, false);
             ui.puzzleStorePanel = store.gameObject;
             store.storeCategoryItem = new GameObject[4];
             for (int i = 0; i < 3; i++)
@@ -58,7 +57,7 @@ namespace CrosswordHost
             Nav(store.transform, store.OnBackButtonClick, store.OnSettingButtonClick, "MyPuzzlesButton", store.OnMyPuzzleButtonClick,
                 store.OnHomeButtonClick, store.OnResumeButtonClick, out store.homeButton, out store.resumeButton, out store.resumeButtonText);
 
-            var titles = Kit.Add<PuzzleStoreSubCategoryPanel>("StoreTitles", canvas, false);
+            var titles = Kit.Add<PuzzleStoreSubCategoryPanel>("StoreTitles", scene.Screens, false);
             ui.puzzleStoreCategoryList = titles.gameObject;
             titles.titleText = Kit.Label("CategoryName", titles.transform);
             titles.gridLayout = List(titles.transform, out titles.scrollContent);
@@ -67,7 +66,7 @@ namespace CrosswordHost
             Nav(titles.transform, titles.OnBackButtonClick, titles.OnSettingButtonClick, "MyPuzzlesButton", titles.OnMyPuzzleButtonClick,
                 titles.OnHomeButtonClick, titles.OnResumeButtonClick, out titles.homeButton, out titles.resumeButton, out titles.resumeButtonText);
 
-            var storeSeasons = Kit.Add<PuzzleStoreSeasonPanel>("StoreSeasons", canvas, false);
+            var storeSeasons = Kit.Add<PuzzleStoreSeasonPanel>("StoreSeasons", scene.Screens, false);
             ui.puzzleStoreSeasonList = storeSeasons.gameObject;
             Transform s = storeSeasons.transform;
             storeSeasons.categoryTitleText = Kit.Label("CategoryName", s);
@@ -80,7 +79,7 @@ namespace CrosswordHost
             Nav(s, storeSeasons.OnBackButtonClick, storeSeasons.OnSettingButtonClick, "MyPuzzlesButton", storeSeasons.OnMyPuzzleButtonClick,
                 storeSeasons.OnHomeButtonClick, storeSeasons.OnResumeButtonClick, out storeSeasons.homeButton, out storeSeasons.resumeButton, out storeSeasons.resumeButtonText);
 
-            var bySeason = Kit.Add<BySeasonPanelScript>("BySeasonPanel", canvas, false);
+            var bySeason = Kit.Add<BySeasonPanelScript>("BySeasonPanel", scene.Screens, false);
             ui.bySeasionPanel = bySeason.gameObject;
             bySeason.seasionPanelTitle = Kit.Label("SeasonTitle", bySeason.transform);
             Kit.Btn("MonthButton", bySeason.transform, bySeason.OnMonthToMonthSubscriptionButtonClick, "Month to month");

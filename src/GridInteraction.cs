@@ -57,10 +57,7 @@ public class GridInteraction : MonoBehaviour
         currentSelectedCell = cell;
 
         QuationClass clue = XmlParser.Instance.gridquations.Find(q => q.word_id == wordId);
-        if (clueText != null)
-        {
-            clueText.text = clue == null ? string.Empty : clue.number + ". " + clue.quation;
-        }
+        clueText.text = clue == null ? string.Empty : clue.number + ". " + clue.quation;
 
         foreach (GridWord gridWord in XmlParser.Instance.gridWords)
         {

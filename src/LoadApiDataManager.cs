@@ -22,10 +22,19 @@ public class LoadApiDataManager : MonoBehaviour
         RequestManager.Instance.OnNetworkStatusChanged += OnNetworkStatusChanged;
     }
 
+    private bool fetchingCategories;
+
     IEnumerator Start()
     {
         yield return new WaitUntil(() => RemoteConfigService.Instance.Loaded);
+        yield return StartCoroutine(FetchCategories());
+    }
+
+    IEnumerator FetchCategories()
+    {
+        fetchingCategories = true;
         yield return StartCoroutine(PuzzleCatalogService.Instance.FetchCategories());
+        fetchingCategories = false;
     }
 
     void OnDestroy()
@@ -38,9 +47,9 @@ public class LoadApiDataManager : MonoBehaviour
 
     void OnNetworkStatusChanged()
     {
-        if (RequestManager.Instance.IsOnline && PuzzleCatalogService.Instance.Categories.Count == 0)
+        if (RequestManager.Instance.IsOnline && !fetchingCategories && PuzzleCatalogService.Instance.Categories.Count == 0)
         {
-            StartCoroutine(PuzzleCatalogService.Instance.FetchCategories());
+            StartCoroutine(FetchCategories());
         }
     }
 

@@ -18,6 +18,7 @@ using CrosswordServer;
 public sealed class HostRunner : IDisposable
 {
     const int TimeoutMs = 120000;
+    readonly string root;
     ServerApp server;
 
     public int Port { get; }
@@ -38,7 +39,7 @@ public sealed class HostRunner : IDisposable
         listener.Start();
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        string root = Directory.CreateTempSubdirectory("host-test").FullName;
+        root = Directory.CreateTempSubdirectory("host-test").FullName;
         ServerDataDir = Path.Combine(root, "server-data");
         ServerStateDir = Directory.CreateDirectory(Path.Combine(root, "server-state")).FullName;
         DataDir = Directory.CreateDirectory(Path.Combine(root, "device")).FullName;
@@ -147,5 +148,6 @@ public sealed class HostRunner : IDisposable
     public void Dispose()
     {
         StopServer();
+        Directory.Delete(root, true);
     }
 }

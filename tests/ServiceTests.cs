@@ -96,7 +96,7 @@ public class ServiceTests : EngineTest
         PuzzleStateService.MakePuzzleAsCurrent(PuzzleStateService.LoadPuzzle("p2"));
         PuzzleStateService.SetProgress("p2", 40);
         Assert.Equal("Roots and Rain", Shown());
-        PlayerPrefsX.SetBool("EpisodeCompleted_p2", true); // as GameManagerScript completes it
+        PlayerPrefsX.SetBool("EpisodeCompleted_p2", true); // the completion flag
         PuzzleStateService.SetProgress("p2", 100);
         Assert.Equal("home", Shown());
         PuzzleStateService.MakePuzzleAsCurrent(PuzzleStateService.LoadPuzzle("p9"));

@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: UI components (UnityEngine.UI), Canvas, CanvasGroup, EventSystems.
 using System;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -92,6 +93,7 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool isOnValue = true;
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         public bool isOn
         {
             get => isOnValue;
@@ -99,13 +101,25 @@ namespace UnityEngine.UI
             {
                 if (isOnValue == value) return;
                 isOnValue = value;
+                if (value && group != null) group.TurnOthersOff(this);
                 onValueChanged.Invoke(value);
             }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable()) isOn = !isOn;
+            if (IsActive() && IsInteractable() && !(isOn && group != null && !group.allowSwitchOff)) isOn = !isOn;
+        }
+    }
+
+    // Toggles that share a group: one on turns the others off.
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+        internal void TurnOthersOff(Toggle on)
+        {
+            foreach (Toggle t in Runtime.ActiveComponents<Toggle>().ToList())
+                if (t != on && t.group == this) t.isOn = false;
         }
     }
 
