@@ -59,7 +59,6 @@ public class HintPanelScript : MonoBehaviour
         {
             return;
         }
-        // Subscribers get the tile at once; everyone else only after a finished ad.
         System.Action placeTile = delegate
         {
             CellScript cell = GridInteraction.Instance.GetHintCell();
@@ -72,14 +71,7 @@ public class HintPanelScript : MonoBehaviour
             AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_hint_one, 1f);
             GameManagerScript.Instance.SaveGridPuzzleState();
         };
-        if (CSharpSingleton<PlayerService>.Instance.Player.IsSubscribed)
-        {
-            placeTile();
-        }
-        else
-        {
-            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) placeTile(); }, "Hint");
-        }
+        ApplyHint(placeTile);
     }
 
     public void OnThreeRandomHintButtonClick()
@@ -104,13 +96,21 @@ public class HintPanelScript : MonoBehaviour
             AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_hint_three, 1f);
             GameManagerScript.Instance.SaveGridPuzzleState();
         };
+        ApplyHint(removeKeys);
+    }
+
+    /// <summary>
+    /// Subscribers get the hint at once; everyone else only after a finished ad.
+    /// </summary>
+    void ApplyHint(System.Action hint)
+    {
         if (CSharpSingleton<PlayerService>.Instance.Player.IsSubscribed)
         {
-            removeKeys();
+            hint();
         }
         else
         {
-            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) removeKeys(); }, "Hint");
+            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) hint(); }, "Hint");
         }
     }
 
