@@ -79,9 +79,23 @@ public class LocalNotificationManager : CSharpSingleton<LocalNotificationManager
     {
         if (daysAhead == 0)
         {
-            return todayPuzzleNotificationID.GetHashCode();
+            return StableHash(todayPuzzleNotificationID);
         }
-        return (todayPuzzleNotificationID + "_" + daysAhead).GetHashCode();
+        return StableHash(todayPuzzleNotificationID + "_" + daysAhead);
+    }
+
+    /// <summary>
+    /// The same id on every start (string.GetHashCode differs between runs on .NET), so a start
+    /// cancels the notifications the previous run scheduled.
+    /// </summary>
+    private static int StableHash(string text)
+    {
+        int hash = 0;
+        foreach (char c in text)
+        {
+            hash = unchecked(hash * 31 + c);
+        }
+        return hash;
     }
 
     public DateTime GetDailyPuzzleNotifyTimeUTC()
