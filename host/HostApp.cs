@@ -23,12 +23,6 @@ namespace CrosswordHost
 
         public static int Run(TextReader input, TextWriter output)
         {
-            EngineHost.RegisterScene(SplashScene.Name, SplashScene.Build);
-            EngineHost.RegisterScene(MainScene.Name, MainScene.Build);
-            EngineHost.LoadScene(SplashScene.Name);
-            EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIManagerScript>() != null, 10f);
-            Settle();
-
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
             {
@@ -42,10 +36,28 @@ namespace CrosswordHost
             reader.IsBackground = true;
             reader.Start();
 
+            EngineHost.RegisterScene(SplashScene.Name, SplashScene.Build);
+            EngineHost.RegisterScene(MainScene.Name, MainScene.Build);
+            EngineHost.LoadScene(SplashScene.Name);
+            // A first command typed while the splash plays: `tap` skips the movie, any other waits.
+            string first = null;
+            EngineHost.RunUntil(() =>
+            {
+                if (first == null && commands.TryTake(out first) && first.Trim() == "tap")
+                {
+                    EngineHost.Tap();
+                    first = "";
+                }
+                return UnityEngine.Object.FindObjectOfType<UIManagerScript>() != null;
+            }, 10f);
+            Settle();
+
             while (true)
             {
                 EngineHost.Frame();
-                if (!commands.TryTake(out string line, 16))
+                string line = first;
+                first = null;
+                if (line == null && !commands.TryTake(out line, 16))
                 {
                     if (commands.IsCompleted)
                     {

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Builds the play area from a puzzle's XML, keeps its state in PuzzleStateService, and leaves it
-/// again on back or completion.
+/// Builds the play area from a puzzle's XML, keeps its state in PuzzleStateService, opens the
+/// completion panels over it, and leaves it on back or through the hint button's home branch.
 /// </summary>
 public class GameManagerScript : MonoBehaviour
 {
@@ -89,7 +89,7 @@ public class GameManagerScript : MonoBehaviour
             yield break;
         }
 
-        this.fromPanel = fromPanel != null ? fromPanel : UIManagerScript.Instance.startUpPanel;
+        this.fromPanel = fromPanel;
         this.fromPanel.SetActive(false);
         playArea.SetActive(true);
         OrientationManager.Instance.isPlayAreaOn = true;
@@ -112,7 +112,7 @@ public class GameManagerScript : MonoBehaviour
         PuzzleStateService.MakePuzzleAsCurrent(state);
         foreach (PuzzleCellState savedCell in state.cells)
         {
-            CellScript cell = cells.Find(c => c.coordinates.col == savedCell.x && c.coordinates.row == savedCell.y);
+            CellScript cell = FindCell(savedCell.x, savedCell.y);
             if (cell != null && !string.IsNullOrEmpty(savedCell.value))
             {
                 GridInteraction.Instance.PlaceLetter(cell, savedCell.value, null, null);
@@ -160,7 +160,7 @@ public class GameManagerScript : MonoBehaviour
             word.wordString = string.Empty;
             foreach (IntVectore2 position in word.GetCellPositions())
             {
-                CellScript cell = cells.Find(c => c.coordinates.col == position.col && c.coordinates.row == position.row);
+                CellScript cell = FindCell(position.col, position.row);
                 if (cell != null)
                 {
                     word.wordCells.Add(cell.transform);
@@ -168,6 +168,11 @@ public class GameManagerScript : MonoBehaviour
                 }
             }
         }
+    }
+
+    CellScript FindCell(int col, int row)
+    {
+        return cells.Find(c => c.coordinates.col == col && c.coordinates.row == row);
     }
 
     /// <summary>
@@ -305,7 +310,7 @@ public class GameManagerScript : MonoBehaviour
         {
             List<PuzzleMetadata> episodes = PuzzleCatalogService.Instance.GetEpisodes(puzzle.SeasonID);
             PuzzleTitleSeason season = PuzzleCatalogService.Instance.GetSeason(puzzle.SeasonID);
-            seasonCompleted = (season == null || episodes.Count >= season.Episode_count) && episodes.TrueForAll(episode => PuzzleStateService.IsCompleted(episode.ID));
+            seasonCompleted = season != null && episodes.Count >= season.Episode_count && episodes.TrueForAll(episode => PuzzleStateService.IsCompleted(episode.ID));
         }
         if (seasonCompleted)
         {

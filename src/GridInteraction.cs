@@ -101,8 +101,8 @@ public class GridInteraction : MonoBehaviour
     }
 
     /// <summary>
-    /// The selected word's cell a one-tile hint fills: an empty editable one first, else one holding
-    /// a wrong letter; null when there is none.
+    /// The selected word's first empty editable cell, which a one-tile hint fills; null when there is
+    /// none.
     /// </summary>
     public CellScript GetHintCell()
     {
@@ -110,7 +110,6 @@ public class GridInteraction : MonoBehaviour
         {
             return null;
         }
-        CellScript wrongCell = null;
         foreach (Transform wordCell in currentSelectedWord.wordCells)
         {
             CellScript cell = wordCell.GetComponent<CellScript>();
@@ -118,17 +117,12 @@ public class GridInteraction : MonoBehaviour
             {
                 return cell;
             }
-            if (cell.CanEdit && wrongCell == null && cell.InputText.text != cell.SolutionText.text)
-            {
-                wrongCell = cell;
-            }
         }
-        return wrongCell;
+        return null;
     }
 
     public void PlaceHintTile(CellScript cell)
     {
-        ReleaseKeys(cell.transform);
         string letter = cell.SolutionText.text;
         PlaceLetter(cell, letter, FindFreeKey(currentSelectedWord, letter), currentSelectedWord);
         cell.isHintCell = true;
@@ -249,7 +243,8 @@ public class GridInteraction : MonoBehaviour
         {
             return;
         }
-        // A selected solved word shows white; its other cells show the selection, locked ones green.
+        // A selected solved word shows white; otherwise its cells show the selection, except locked
+        // ones, which stay green.
         foreach (Transform wordCell in currentSelectedWord.wordCells)
         {
             CellScript cell = wordCell.GetComponent<CellScript>();
@@ -260,23 +255,6 @@ public class GridInteraction : MonoBehaviour
             else if (!cell.correctAndLocked)
             {
                 cell.cellImage.sprite = wordSelectedSprite;
-            }
-        }
-    }
-
-    /// <summary>
-    /// Gives back every key bound to the cell, in every word.
-    /// </summary>
-    void ReleaseKeys(Transform cell)
-    {
-        foreach (GridWord word in XmlParser.Instance.gridWords)
-        {
-            GameObject key;
-            if (word.placedWordCells.TryGetValue(cell, out key))
-            {
-                key.SetActive(true);
-                key.GetComponent<InputKeyboardKey>().isDisable = false;
-                word.placedWordCells.Remove(cell);
             }
         }
     }

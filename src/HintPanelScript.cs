@@ -55,17 +55,13 @@ public class HintPanelScript : MonoBehaviour
         UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.hints_1tile, null);
         UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
         UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
-        if (GridInteraction.Instance.GetHintCell() == null)
+        CellScript cell = GridInteraction.Instance.GetHintCell();
+        if (cell == null)
         {
             return;
         }
         System.Action placeTile = delegate
         {
-            CellScript cell = GridInteraction.Instance.GetHintCell();
-            if (cell == null)
-            {
-                return;
-            }
             GridInteraction.Instance.PlaceHintTile(cell);
             PuzzleStateService.CurrentPuzzleState.hintOneLetterUseCount++;
             AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_hint_one, 1f);
@@ -86,10 +82,6 @@ public class HintPanelScript : MonoBehaviour
         System.Action removeKeys = delegate
         {
             GridWord word = GridInteraction.Instance.currentSelectedWord;
-            if (GridInteraction.Instance.GetRemovableExtraKeys().Count == 0)
-            {
-                return;
-            }
             GridInteraction.Instance.RemoveExtraKeys(3);
             word.hintThreeLettersUseCount++;
             PuzzleStateService.CurrentPuzzleState.hintThreeLettersUseCount++;
@@ -110,7 +102,13 @@ public class HintPanelScript : MonoBehaviour
         }
         else
         {
-            UnityAdsManager.Instance.WatchAd(result => { if (result == UnityEngine.Advertisements.ShowResult.Finished) hint(); }, "Hint");
+            UnityAdsManager.Instance.WatchAd(result =>
+            {
+                if (result == UnityEngine.Advertisements.ShowResult.Finished)
+                {
+                    hint();
+                }
+            }, "Hint");
         }
     }
 

@@ -32,6 +32,10 @@ public class LoadApiDataManager : MonoBehaviour
 
     IEnumerator FetchCategories()
     {
+        if (fetchingCategories)
+        {
+            yield break;
+        }
         fetchingCategories = true;
         yield return StartCoroutine(PuzzleCatalogService.Instance.FetchCategories());
         fetchingCategories = false;
@@ -47,7 +51,7 @@ public class LoadApiDataManager : MonoBehaviour
 
     void OnNetworkStatusChanged()
     {
-        if (RequestManager.Instance.IsOnline && !fetchingCategories && PuzzleCatalogService.Instance.Categories.Count == 0)
+        if (RequestManager.Instance.IsOnline && RemoteConfigService.Instance.Loaded && PuzzleCatalogService.Instance.Categories.Count == 0)
         {
             StartCoroutine(FetchCategories());
         }

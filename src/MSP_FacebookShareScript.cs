@@ -23,8 +23,8 @@ public class MSP_FacebookShareScript : CSharpSingleton<MSP_FacebookShareScript>
 
     public void PostWithAuthCheck_Episode()
     {
-        var selection = PuzzleCategoryManager.Instance;
-        PostWithAuthCheck("I just completed " + selection.GetEpisodeTitle(selection.Episode) + " of " + selection.GetSeasonTitle(selection.Season) + "!");
+        PuzzleMetadata episode = PuzzleStateService.CurrentPuzzleMetadata;
+        PostWithAuthCheck("I just completed " + episode.FormatedName + " of " + PuzzleCategoryManager.Instance.GetSeasonTitle(episode.SeasonID) + "!");
     }
 
     public void PostWithAuthCheck_Hint()

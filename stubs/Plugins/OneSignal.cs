@@ -1,5 +1,6 @@
-// Stands in for the OneSignal push SDK: the init builder, the notification types, and
-// OneSignal.Deliver(body, opened), the host's way to push a notification to the device.
+// Stands in for the OneSignal push SDK: the init builder, the notification types, the empty
+// OneSignalPush.MiniJSON namespace src imports, and OneSignal.Deliver(body, opened), the host's
+// way to push a notification to the device.
 using System;
 using UnityEngine;
 
@@ -16,9 +17,7 @@ public class OSNotification
 {
     public enum DisplayType
     {
-        Notification,
-        InAppAlert,
-        None
+        Notification
     }
 
     public DisplayType displayType;

@@ -1,4 +1,5 @@
-// Stands in for the plug-in base class SA_Singleton<T>: a scene-wide MonoBehaviour singleton kept across scene loads.
+// Stands in for the plug-in base class SA_Singleton<T>: a scene-wide MonoBehaviour singleton; only
+// the object it creates itself (when none is found) is kept across scene loads.
 using UnityEngine;
 
 public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour

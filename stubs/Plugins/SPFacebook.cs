@@ -2,19 +2,15 @@
 // as the user named by env CROSSWORD_FB_USER (default "Player One"); a post is recorded and succeeds.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
 
 public class SPFacebook : SA_Singleton<SPFacebook>
 {
-    private class LoginResult : ILoginResult
+    private class LoginResult : FBImplementedResult, ILoginResult
     {
-        public bool Cancelled { get { return false; } }
-        public string Error { get { return null; } }
-        public string RawResult { get; set; }
-        public IDictionary<string, object> ResultDictionary { get { return null; } }
+        public LoginResult() : base(null, null) { }
     }
 
     private int postCount;
@@ -43,7 +39,7 @@ public class SPFacebook : SA_Singleton<SPFacebook>
         EngineHost.Record("facebook login " + UserName);
         if (OnAuthCompleteAction != null)
         {
-            OnAuthCompleteAction(new LoginResult { RawResult = "{\"user_id\":\"" + UserId + "\"}" });
+            OnAuthCompleteAction(new LoginResult());
         }
     }
 

@@ -1,6 +1,5 @@
 // Part of the Unity engine stand-in: assets (Sprite, Texture2D, TextAsset, AudioClip, ScriptableObject), Resources, Handheld.
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -10,7 +9,7 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public sealed class Texture2D : Texture
     {
@@ -25,18 +24,14 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class TextAsset : Object
     {
-        readonly byte[] data;
         public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-        public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
+        public TextAsset(string text) { this.text = text ?? ""; }
+        public string text { get; }
     }
 
     public sealed class AudioClip : Object
@@ -49,10 +44,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public static class Resources
     {

@@ -1,7 +1,6 @@
 // Part of the Unity engine stand-in: Behaviour, MonoBehaviour, coroutines, yield instructions.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -40,12 +39,6 @@ namespace UnityEngine
             return Runtime.StartRoutine(this, routine);
         }
         public void StopCoroutine(Coroutine routine) => Runtime.StopRoutine(routine);
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Runtime.coroutines.ToArray())
-                if (ReferenceEquals(c.owner, this) && c.routine == routine) Runtime.StopRoutine(c);
-        }
-        public void StopAllCoroutines() => Runtime.StopAll(this);
     }
 
     public class YieldInstruction { }
@@ -69,12 +62,9 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance()
@@ -20,14 +19,14 @@ namespace UnityEngine
             double now = clock.Elapsed.TotalSeconds;
             unscaledDeltaTime = (float)(now - lastFrame);
             lastFrame = now;
-            deltaTime = unscaledDeltaTime * timeScale;
+            deltaTime = unscaledDeltaTime;
             unscaledTime += unscaledDeltaTime;
             time += deltaTime;
             frameCount++;
         }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
+    public enum KeyCode { Escape = 27, Mouse0 = 323 }
 
     public static class Input
     {
@@ -43,7 +42,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && down.Contains(KeyCode.Mouse0);
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public static class Screen
     {
@@ -54,8 +53,8 @@ namespace UnityEngine
             set => requested = value;
         }
         static bool Landscape => orientation == ScreenOrientation.LandscapeLeft || orientation == ScreenOrientation.LandscapeRight;
-        public static int width => Landscape ? 1920 : 1080;
-        public static int height => Landscape ? 1080 : 1920;
+        internal static int width => Landscape ? 1920 : 1080;
+        internal static int height => Landscape ? 1080 : 1920;
         internal static void Reset() => requested = ScreenOrientation.AutoRotation;
     }
 }

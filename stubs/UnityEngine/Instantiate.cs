@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         static readonly Type[] stopTypes = { typeof(MonoBehaviour), typeof(Behaviour), typeof(Component), typeof(Object) };
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation = null)
+        internal static Object Clone(Object original, Vector3? position = null, Quaternion? rotation = null)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
@@ -31,9 +31,7 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
             Transform t = root.transform;
-            Vector3 world = t.position;
-            t.Attach(parent);
-            if (worldPositionStays) t.position = world;
+            t.Attach(null);
             if (position.HasValue) t.position = position.Value;
             if (rotation.HasValue) t.rotation = rotation.Value;
             if (root.activeInHierarchy) Runtime.ActivationChanged(root, false);
@@ -46,7 +44,7 @@ namespace UnityEngine
             go.activeSelfValue = src.activeSelfValue;
             map[src] = go;
             map[src.transform] = go.transform;
-            if (parent is not null) { go.transform.parentT = parent; parent.children.Add(go.transform); }
+            if (parent is not null) go.transform.Attach(parent);
             foreach (Component c in src.components)
             {
                 if (c is Transform) continue;
@@ -65,24 +63,26 @@ namespace UnityEngine
             catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
         }
 
-        static bool Serialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.Name.Contains('<')
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
-
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth = 0)
         {
             for (Type t = src.GetType(); t != null && !stopTypes.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) && TryCopy(f.GetValue(src), f.FieldType, map, depth, out object v)) f.SetValue(dst, v);
+                    if (JsonUtility.Serialized(f) && TryCopy(f.GetValue(src), f.FieldType, map, depth, out object v)) f.SetValue(dst, v);
             if (src is Behaviour b) ((Behaviour)dst).enabledValue = b.enabledValue;
         }
 
-        // Copies a field value as Unity's serializer would; false when Unity would not serialize it.
+        // Copies a field value as Unity's serializer would (a null string becomes ""); false when Unity would not
+        // serialize it, and for a null list or class, where the copy keeps its own initializer.
         static bool TryCopy(object value, Type type, Dictionary<object, object> map, int depth, out object result)
         {
             result = value;
             if (typeof(Delegate).IsAssignableFrom(type) || depth > 7) return false;
-            if (value is null || type.IsPrimitive || type.IsEnum || value is string) return value is not null || !type.IsValueType;
+            if (value is null)
+            {
+                if (type == typeof(string)) { result = ""; return true; }
+                return typeof(Object).IsAssignableFrom(type);
+            }
+            if (type.IsPrimitive || type.IsEnum || value is string) return true;
             if (value is Object o) { result = map.TryGetValue(o, out object m) ? m : o; return true; }
             if (value is UnityEventBase ev) { result = ev.CloneFor(map); return true; }
             if (value is Array arr)
@@ -102,8 +102,7 @@ namespace UnityEngine
                 result = list;
                 return true;
             }
-            if (type.IsValueType && type.Namespace == "UnityEngine") return true;
-            if (!type.IsDefined(typeof(SerializableAttribute), false) || type.IsGenericType || type.Namespace?.StartsWith("System") == true) return false;
+            if (!JsonUtility.IsComposite(type)) return false;
             if (type.IsValueType) return true;
             object clone = Create(value.GetType());
             CopyFields(value, clone, map, depth + 1);

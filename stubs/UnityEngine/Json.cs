@@ -29,7 +29,7 @@ namespace UnityEngine
             FromJsonOverwrite(json, obj);
             return obj;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             JToken token;
             using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Double })
@@ -45,11 +45,14 @@ namespace UnityEngine
             var chain = new List<Type>();
             for (Type t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType) chain.Insert(0, t);
             return chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.Name.Contains('<')
-                            && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Supported(f.FieldType, true));
+                .Where(f => Serialized(f) && Supported(f.FieldType, true));
         }
 
-        static bool IsComposite(Type t) =>
+        // Unity's serializer rules, shared with Instantiate: the instance fields it stores, and the types it stores field by field.
+        internal static bool Serialized(FieldInfo f) =>
+            !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.Name.Contains('<') && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+
+        internal static bool IsComposite(Type t) =>
             !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
             && (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && t.Namespace?.StartsWith("System") != true
                 || t.IsValueType && t.Namespace == "UnityEngine");

@@ -35,11 +35,8 @@ namespace UnityEngine
             if (go is not null) go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => Runtime.ActiveComponents<T>().FirstOrDefault();
     }
@@ -51,7 +48,6 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         readonly RectTransform rectTransform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         public GameObject(string name, params Type[] components) : this(name, true)
         {
@@ -151,7 +147,7 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => localEulerAngles = localEulerAngles + eulers;
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform parent => parentT;
         public Transform root { get { Transform t = this; while (t.parentT is not null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];

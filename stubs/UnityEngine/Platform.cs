@@ -7,19 +7,10 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class Logger
-    {
-        public bool logEnabled = true;
-    }
-
     public static class Debug
     {
-        public static Logger unityLogger { get; } = new Logger();
         public static bool isDebugBuild => true;
-        static void Write(string level, object message)
-        {
-            if (unityLogger.logEnabled) Console.Error.WriteLine(level + message);
-        }
+        static void Write(string level, object message) => Console.Error.WriteLine(level + message);
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
@@ -36,8 +27,7 @@ namespace UnityEngine
             get { Directory.CreateDirectory(EngineHost.DataPath); return Path.GetFullPath(EngineHost.DataPath); }
         }
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static string version { get; set; } = "1.0.0";
+        public static string version => "1.0.0";
         public static void OpenURL(string url)
         {
             Console.Error.WriteLine("open url " + url);

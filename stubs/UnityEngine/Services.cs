@@ -37,17 +37,14 @@ namespace UnityEngine
         public AudioClip clip { get => clipValue; set => clipValue = value; }
         public float volume = 1f;
         public bool loop;
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            if (clipValue == null) return;
-            isPlaying = true;
-            EngineHost.Record("play " + clipValue.name);
+            if (clipValue != null) EngineHost.Record("play " + clipValue.name);
         }
-        public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void UnPause() => isPlaying = clipValue != null;
+        public void Stop() { }
+        public void Pause() { }
+        public void UnPause() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
             if (clip != null) EngineHost.Record("play " + clip.name);
@@ -65,9 +62,7 @@ namespace UnityEngine
 
         sealed class LocalUser : ILocalUser
         {
-            public bool authenticated => false;
             public string id => "0";
-            public string userName => "";
             public void Authenticate(Action<bool> callback) => Runtime.nextFrame.Add(() => callback?.Invoke(false));
         }
     }
@@ -103,34 +98,20 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILocalUser
     {
-        bool authenticated { get; }
         string id { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
     }
 }
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok = 0 }
-
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            EngineHost.Record("analytics " + customEventName);
-            return AnalyticsResult.Ok;
-        }
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
-        {
+        public static void CustomEvent(string customEventName) => EngineHost.Record("analytics " + customEventName);
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) =>
             EngineHost.Record("analytics " + customEventName + " " + JsonConvert.SerializeObject(eventData));
-            return AnalyticsResult.Ok;
-        }
-        public static AnalyticsResult Transaction(string productId, decimal amount, string currency)
-        {
+        public static void Transaction(string productId, decimal amount, string currency) =>
             EngineHost.Record("analytics transaction " + productId + " " + amount + " " + currency);
-            return AnalyticsResult.Ok;
-        }
     }
 }
 
@@ -187,12 +168,11 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // The billing stand-in's product: listed with its price, never owned (no receipt).
+    // The billing stand-in's product: listed with its price, never owned.
     public class Product
     {
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool hasReceipt => false;
         public Product(ProductDefinition definition, ProductMetadata metadata)
         {
             this.definition = definition;

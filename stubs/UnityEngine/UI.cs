@@ -16,8 +16,7 @@ namespace UnityEngine
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
     public class UIBehaviour : MonoBehaviour
     {
@@ -26,15 +25,10 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour { }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public float clickTime { get; set; }
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 }
 
@@ -42,11 +36,8 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] Color colorValue = Color.white;
-        internal float crossFadeAlpha = 1f;
-        public virtual Color color { get => colorValue; set => colorValue = value; }
-        // The alpha the graphic fades to (the engine applies it at once: nothing is drawn).
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => crossFadeAlpha = alpha;
+        // Nothing is drawn, so there is nothing to fade.
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -127,15 +118,13 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float valueValue;
-        public float minValue = 0f;
-        public float maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
             get => valueValue;
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (valueValue == v) return;
                 valueValue = v;
                 onValueChanged.Invoke(v);

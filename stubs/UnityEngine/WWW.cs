@@ -92,7 +92,6 @@ namespace UnityEngine
             return e.InnerException?.Message ?? e.Message;
         }
 
-        public bool isDone => done;
         public override bool keepWaiting => !done;
         public string error => done ? errorValue : null;
         public byte[] bytes => done ? bytesValue : Array.Empty<byte>();
@@ -106,7 +105,6 @@ namespace UnityEngine
             }
         }
         public Dictionary<string, string> responseHeaders => done ? headersValue : new Dictionary<string, string>();
-        public float progress => done ? 1f : 0f;
 
         public Texture2D texture
         {
@@ -138,8 +136,7 @@ namespace UnityEngine
             if (!done) cancel.Cancel();
         }
 
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-        public static string EscapeURL(string s, Encoding e) => s == null ? null : System.Web.HttpUtility.UrlEncode(s, e);
+        public static string EscapeURL(string s) => s == null ? null : System.Web.HttpUtility.UrlEncode(s, Encoding.UTF8);
     }
 }
 
