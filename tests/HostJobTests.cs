@@ -42,7 +42,6 @@ public class HostJobTests
         Assert.Equal(1, PlayerCount(runner));
     }
 
-    static string[] Screens(string output) => output.Split("=== screen").Skip(1).ToArray();
 
     static void SetMaintenance(HostRunner runner, bool on)
     {
@@ -79,7 +78,7 @@ public class HostJobTests
     public void Job2_WelcomeAsGuestIsRememberedAndLinksPrivacyAndTerms()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("screen", "click PrivacyButton", "click TermsButton", "click GuestButton", "screen"));
+        string[] s = HostRunner.Screens(r.Run("screen", "click PrivacyButton", "click TermsButton", "click GuestButton", "screen"));
         Assert.Contains("GuestButton [Button] \"Play as guest\"", s[0]);
         Assert.Contains("open url " + r.ServerUrl + "/files/privacy.txt", s[1]);
         Assert.Contains("open url " + r.ServerUrl + "/files/terms.txt", s[1]);
@@ -91,7 +90,7 @@ public class HostJobTests
     public void Job3_HomeShowsBalanceBadgeFreeBubbleAndNewSeasonsOpenTheirTitle()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click GuestButton", "screen", "click MyPuzzlesButton", "click HomeButton", "screen",
+        string[] s = HostRunner.Screens(r.Run("click GuestButton", "screen", "click MyPuzzlesButton", "click HomeButton", "screen",
             "click NewSeason 3", "screen"));
         Assert.Contains("TodayLabelPlural \"Today's Puzzles\"", s[0]);
         Assert.Contains("PassesButton [Button] \"1\"", s[0]);
@@ -105,7 +104,7 @@ public class HostJobTests
     public void Job4_TodaysPuzzlePlaysAfterTheAdThenWithoutAndKillAdsOpensSubscriptions()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click TodayPuzzle 2", "screen", "click PlayDailyButton", "screen", "click BackButton",
+        string[] s = HostRunner.Screens(r.Run("click TodayPuzzle 2", "screen", "click PlayDailyButton", "screen", "click BackButton",
             "click TodayPuzzle 2", "screen", "click KillAdsButton", "screen"));
         Assert.Contains("DailyDescription \"Where did the light go?\"", s[0]);
         Assert.Contains("PlayDailyButton [Button] \"Watch an ad and play\"", s[0]);
@@ -120,7 +119,7 @@ public class HostJobTests
     public void Job9_SubscriptionPanelTabsShowTheirPriceTagsAndInformation()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click PassesButton", "screen", "click SubscriptionTab", "click InfoButton", "click MonthlyButton", "screen"));
+        string[] s = HostRunner.Screens(r.Run("click PassesButton", "screen", "click SubscriptionTab", "click InfoButton", "click MonthlyButton", "screen"));
         Assert.Contains("SeasonPassesTab [x]", s[0]);
         Assert.Contains("Amount \"3 Season Passes\"\n        Price \"$2.99\"", s[0]);
         Assert.Contains("Amount \"21 Season Passes\"\n        Price \"$17.99\"", s[0]);
@@ -137,7 +136,7 @@ public class HostJobTests
     public void Job10_SettingsSoundOffStaysOffAndEmailUsCarriesThePlayerId()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click GuestButton", "click SettingsButton", "screen", "click SoundToggle", "click EmailUsButton",
+        string[] s = HostRunner.Screens(r.Run("click GuestButton", "click SettingsButton", "screen", "click SoundToggle", "click EmailUsButton",
             "click SettingsCloseButton", "click StoreButton", "screen"));
         string id = Regex.Match(s[0], "PlayerId \"(\\d+)\"").Groups[1].Value;
         Assert.Contains("\"" + id + "\"", File.ReadAllText(Path.Combine(r.ServerStateDir, "players.json")));
@@ -162,7 +161,7 @@ public class HostJobTests
         Assert.DoesNotContain("RatingDialog", five);
 
         NewDevice(r);
-        string[] s = Screens(r.Run(SolveGreenDoor.Concat(new[] { "screen", "click Star2", "screen", "click RateEmailUsButton", "screen" }).ToArray()));
+        string[] s = HostRunner.Screens(r.Run(SolveGreenDoor.Concat(new[] { "screen", "click Star2", "screen", "click RateEmailUsButton", "screen" }).ToArray()));
         Assert.Contains("Star5 [Button]", s[0]);
         Assert.Contains("RatingConfirmText", s[1]);
         Assert.DoesNotContain("open url", s[1]);
@@ -174,7 +173,7 @@ public class HostJobTests
     public void Job12_ServerStoppedShowsTheBannerUntilItIsBackAndTheRequestIsRetried()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run((Action)r.StopServer, "click TodayPuzzle 2", "click PlayDailyButton", "wait 2.5",
+        string[] s = HostRunner.Screens(r.Run((Action)r.StopServer, "click TodayPuzzle 2", "click PlayDailyButton", "wait 2.5",
             (Action)r.StartServer, "wait 6", "screen"));
         Assert.Contains("ConnectionLostBanner {visible=false}", s[0]);
         Assert.Contains("ConnectionLostBanner {visible=true}", s[1]);
@@ -188,7 +187,7 @@ public class HostJobTests
         using var r = new HostRunner();
         SetMaintenance(r, true);
         int during = -1;
-        string[] s = Screens(r.Run((Action)(() => { during = PlayerCount(r); SetMaintenance(r, false); }), "pause", "resume", "wait 6", "screen"));
+        string[] s = HostRunner.Screens(r.Run((Action)(() => { during = PlayerCount(r); SetMaintenance(r, false); }), "pause", "resume", "wait 6", "screen"));
         Assert.Contains("AlertText \"Our server is down for maintenance!", s[0]);
         Assert.Equal(0, during);
         Assert.Contains("PassesButton [Button] \"1\"", s[1]);

@@ -138,6 +138,9 @@ public sealed class HostRunner : IDisposable
         lock (output) return output.ToString();
     }
 
+    /// <summary>Each `screen` of an output, in order.</summary>
+    public static string[] Screens(string output) => output.Split("=== screen").Skip(1).ToArray();
+
     /// <summary>The last `screen` of an output.</summary>
     public static string LastScreen(string output)
     {

@@ -26,11 +26,6 @@ public class PlayJobTests
         return parts.SelectMany(p => p is IEnumerable<string> list ? list.Cast<object>() : new[] { p }).ToArray();
     }
 
-    static string[] Screens(string output)
-    {
-        return output.Split("=== screen").Skip(1).ToArray();
-    }
-
     /// <summary>Row y of the grid as letter+mark pairs, e.g. "C=O=R=A=L+".</summary>
     static string Row(string screen, int y)
     {
@@ -53,7 +48,7 @@ public class PlayJobTests
     public void Job5_SolveAPuzzleAcrossARestartToTheNextEpisode()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run(Steps(OpenGreenDoor, Type("CORLA"), "screen",
+        string[] s = HostRunner.Screens(r.Run(Steps(OpenGreenDoor, Type("CORLA"), "screen",
             "click Cell_4_1", "click Cell_5_1", Type("AL"), "screen", "click BackButton")));
         Assert.Equal("C*O*R*L*A*", Row(s[0], 1));
         Assert.DoesNotContain("play correctword", s[0]);
@@ -61,7 +56,7 @@ public class PlayJobTests
         Assert.Contains("play removetile", s[1]);
         Assert.Contains("play correctword", s[1]);
 
-        s = Screens(r.Run(Steps("click ResumeButton", "screen", Word("Cell_1_3", 1, "EASEL"), Word("Cell_1_5", 1, "TUNIC"),
+        s = HostRunner.Screens(r.Run(Steps("click ResumeButton", "screen", Word("Cell_1_3", 1, "EASEL"), Word("Cell_1_5", 1, "TUNIC"),
             Word("Cell_1_5", 1, "HS"), Word("Cell_3_5", 2, "EI"), Word("Cell_5_5", 2, "IA"), "screen", "click NextButton", "screen")));
         Assert.Equal("C+O+R+A+L+", Row(s[0], 1));
         Assert.Equal("C=O=R=A=L+", Row(s[1], 1));
@@ -77,7 +72,7 @@ public class PlayJobTests
     public void Job6_HintsPlaceATileAfterAnAdRemoveThreeKeysAndAskAFriend()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run(Steps(OpenGreenDoor, "screen", "click HintButton", "click OneTileButton", "screen",
+        string[] s = HostRunner.Screens(r.Run(Steps(OpenGreenDoor, "screen", "click HintButton", "click OneTileButton", "screen",
             "click HintButton", "click ThreeTilesButton", "screen", "click HintButton", "click AskFriendButton", "screen",
             "click SubscribeButton", "screen")));
         Assert.Equal("_*_*_*_*_*", Row(s[0], 1));
@@ -95,7 +90,7 @@ public class PlayJobTests
     public void Job7_MyPuzzlesToAnEpisodeThenResumeIt()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click MyPuzzlesButton", "screen", "click The Moss Lantern", "click First Light", "screen",
+        string[] s = HostRunner.Screens(r.Run("click MyPuzzlesButton", "screen", "click The Moss Lantern", "click First Light", "screen",
             "click The Green Door", "click Key_C", "click BackButton", "screen", "click The Green Door", "screen"));
         Assert.Contains("The Moss Lantern [Button]", s[0]);
         Assert.DoesNotContain("Pebble and Quill", s[0]);
@@ -110,7 +105,7 @@ public class PlayJobTests
     public void Job8_BuyASeasonWithAPassThatStaysOwnedAfterARestart()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run("click StoreButton", "click The Moss Lantern", "click BuyButton 2", "screen",
+        string[] s = HostRunner.Screens(r.Run("click StoreButton", "click The Moss Lantern", "click BuyButton 2", "screen",
             "click ConfirmOkButton", "screen", "click PurchaseNotNowButton", "screen"));
         Assert.Contains("Unlock with a season pass", Line(s[0], "Long Shadows [Button]"));
         Assert.Contains("ConfirmText \"Unlock Season?\"", s[0]);
@@ -119,7 +114,7 @@ public class PlayJobTests
         Assert.Contains("SeasonTitle \"Long Shadows\"", s[2]);
         Assert.Contains("A Lantern Lost [Button]", s[2]);
 
-        s = Screens(r.Run("screen", "click StoreButton", "click The Moss Lantern", "screen"));
+        s = HostRunner.Screens(r.Run("screen", "click StoreButton", "click The Moss Lantern", "screen"));
         Assert.Contains("PassesButton [Button] \"0\"", s[0]);
         Assert.Contains("\"Owned\"", Line(s[1], "Long Shadows [Button]"));
     }
@@ -128,7 +123,7 @@ public class PlayJobTests
     public void Job17_PlayAreaFollowsTheDeviceToLandscapeAndBack()
     {
         using var r = new HostRunner();
-        string[] s = Screens(r.Run(Steps("rotate landscape", "screen", OpenGreenDoor, "click HintButton", "screen",
+        string[] s = HostRunner.Screens(r.Run(Steps("rotate landscape", "screen", OpenGreenDoor, "click HintButton", "screen",
             "rotate portrait", "screen")));
         Assert.StartsWith(" (portrait, device landscape)", s[0]);
         Assert.StartsWith(" (landscape)", s[1]);
