@@ -102,6 +102,9 @@ public class NetworkTests : EngineTest
     [Fact]
     public void MaintenanceKeepsRequestsOffTheServersExceptTheConfigAndGhosts()
     {
+        // The blocked request marks the CMS server offline; RequestManager's probe of it waits this
+        // long, so every connection check the server sees is one this test sent.
+        GameConfig.AutoRetryInterval = 600;
         bool maintenance = true;
         var server = Fake((s, r) => s.Path.StartsWith("/api/remoteconfig") ? "{\"maintenance\":" + (maintenance ? "true" : "false") + "}" : "{}");
         var root = new GameObject("UI");
