@@ -162,6 +162,7 @@ public abstract class BaseAPI
                 callback();
             }
             Done = true;
+            return;
         }
 
         string response = null;

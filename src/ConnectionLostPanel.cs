@@ -27,6 +27,11 @@ public class ConnectionLostPanel : MonoBehaviour
             return;
         }
 
+        // An earlier timed show is stopped, so only the latest one can hide the banner.
+        if (showAndHideRoutine != null) {
+            StopCoroutine(showAndHideRoutine);
+        }
+
         showAndHideRoutine = StartCoroutine(ShowAndHideRoutine());
     }
 

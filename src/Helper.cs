@@ -10,7 +10,7 @@ public class Helper : MonoBehaviour
     public static void ClearOldListItems(GridLayoutGroup gridLayout)
     {
         // Element 0 is the grid itself; the loop starts at 1 to keep it.
-        var list = gridLayout.GetComponentsInChildren<RectTransform>();
+        var list = gridLayout.GetComponentsInChildren<RectTransform>(true);
         // Destroy waits until frame end, so detaching first empties childCount immediately.
         gridLayout.transform.DetachChildren();
         for (int i = 1; i < list.Length; i++)

@@ -95,15 +95,16 @@ public class MyPuzzlePanelScript : MonoBehaviour
                     // an entry for every catalog position.
                     InitializeCategoryTitle (category.CategoryName, index);
 
+                    int remainRowCells = 0;
                     foreach (var item in subCategory) {
                         // Only titles holding a bought season get a cell; other titles in the
                         // category are skipped.
                         if (PuzzleCategoryManager.Instance.IsAnySeasonByInSubCategory (item.SubCategoryID)) {
                             InitializeCategoryItem (category.CategoryID, item.SubCategoryID);
+                            remainRowCells++;
                         }
                     }
 
-                    int remainRowCells = subCategory.Count;
                     InstantiateRemainRowObjectAsBlanck (remainRowCells);
                 }
             }
@@ -117,9 +118,8 @@ public class MyPuzzlePanelScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Pads a category block with blank cells. A count of 2 gives 3 - 2 = 1, and because the loop
-    /// runs from 0 through that value it adds two blanks. A count of 5 gives 5 % 3 = 2 and adds
-    /// three, and a count of 3 gives 0 and adds one.
+    /// Pads a category block with blank cells up to a full row. A count of 2 gives 3 - 2 = 1 blank,
+    /// a count of 5 gives 3 - 5 % 3 = 1, and a count of 3 or 6 gives none.
     /// </summary>
     void InstantiateRemainRowObjectAsBlanck(int remainRowCells)
     {
@@ -133,10 +133,10 @@ public class MyPuzzlePanelScript : MonoBehaviour
         }
         else
         {
-            numberOfBlankObjectAdded = remainRowCells % NUMBER_OF_COLUMN_IN_ROW;
+            numberOfBlankObjectAdded = (NUMBER_OF_COLUMN_IN_ROW - remainRowCells % NUMBER_OF_COLUMN_IN_ROW) % NUMBER_OF_COLUMN_IN_ROW;
         }
 
-        for(int index = 0; index <= numberOfBlankObjectAdded; index++)
+        for(int index = 0; index < numberOfBlankObjectAdded; index++)
         {
             InstantiateBlackObject ();
         }

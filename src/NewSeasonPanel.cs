@@ -85,7 +85,7 @@ public class NewSeasonPanel : MonoBehaviour
         // The owned-season check needs player data, so the fetch waits for initialization.
         yield return new WaitUntil(() => PlayerService.Instance.IsInitialized);
 
-        yield return UIManagerScript.Instance.StartCoroutine(PuzzleCatalogService.Instance.FetchNewSeasons());
+        yield return PuzzleCatalogService.Instance.FetchNewSeasons();
 
         ConsoleLog.Log("NewSeasonPanel.FetchRoutineBody, Loading Finish");
         loadingIndicator.SetActive(false);

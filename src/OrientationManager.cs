@@ -36,6 +36,7 @@ public class OrientationManager : MonoBehaviour
     private Vector2 portraitTitleAnchorMin;
     private Vector2 portraitTitleAnchorMax;
     private CanvasScaler canvasscaler;
+    private float portraitMatchWidthOrHeight;
     public bool isPlayAreaOn;
     public bool isLandscapeOrientation;
     /// <summary>
@@ -98,6 +99,7 @@ public class OrientationManager : MonoBehaviour
         // Layout targets are set here rather than in field initializers, so Update must not run a
         // layout pass before Start; Unity calls Start before the first Update.
         canvasscaler = canvas.GetComponent<CanvasScaler>();
+        portraitMatchWidthOrHeight = canvasscaler.matchWidthOrHeight;
         landScapeImgGridAnchorMin = new Vector2(0, 0.5f);
         landScapeImgGridAnchorMax = new Vector2(0, 0.5f);
         // Landscape grid is anchored to the left-middle edge, so this offset is measured from that
@@ -246,6 +248,7 @@ public class OrientationManager : MonoBehaviour
             // Portrait layout runs every frame while portrait, including outside the play area
             // where orientation was just forced.
             isLandscapeOrientation = false;
+            canvasscaler.matchWidthOrHeight = portraitMatchWidthOrHeight;
             gridBackground.anchorMin = portraitImgGridAnchorMin;
             gridBackground.anchorMax = portraitImgGridAnchorMax;
             gridBackground.anchoredPosition = portraitImgGridPosition;

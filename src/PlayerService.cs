@@ -210,6 +210,9 @@ public class PlayerService : CSharpSingleton<PlayerService>
 
             if (! getLoginInfoBySocialRequest.Success)
             {
+                // The stored account logs in again, since its data fetch was cancelled above.
+                Login();
+
                 if (callback != null)
                 {
                     callback(getLoginInfoBySocialRequest);

@@ -106,7 +106,8 @@ public class PurchasePassesCompletePanel : MonoBehaviour
 
     void OnDestroy()
     {
-        // Removes the handler subscribed in Awake.
+        // Removes the handlers subscribed in Awake.
         animationEventListener.onEventTriggered -= OnAnimateEvent;
+        PlayerService.Instance.OnPlayerInitialized -= OnPlayerInitialized;
     }
 }

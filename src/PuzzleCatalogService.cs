@@ -176,11 +176,12 @@ public class PuzzleCatalogService : CSharpSingleton<PuzzleCatalogService> {
 			}
 
 			// Add fresh list of seasons to cache
-			foreach (PuzzleTitleSeason season in request.Response.Data) {
-				// This loop throws if Data is null, even though the removal above tolerates null.
-				season.SubCategoryID = titleId;
+			if (request.Response.Data != null) {
+				foreach (PuzzleTitleSeason season in request.Response.Data) {
+					season.SubCategoryID = titleId;
+				}
+				catalog.seasons.AddRange(request.Response.Data);
 			}
-			catalog.seasons.AddRange(request.Response.Data);
 			titlesLoadedThisSession.Add(titleId);
 			SaveToCache();
 		}

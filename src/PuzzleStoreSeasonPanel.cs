@@ -55,6 +55,11 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
         }
     }
 
+    void OnDisable()
+    {
+        PlayerService.Instance.OnPlayerDataChanged -= OnPlayerDataChanged;
+    }
+
     /// <summary>
     /// When the player becomes subscribed, the list is rebuilt so every season shows as owned.
     /// </summary>

@@ -169,7 +169,7 @@ public class SettingPanelScript : MonoBehaviour
                 + "Please Do Not Modify This\n\n"
                 + "Model: " + SystemInfo.deviceModel + "\n\n"
                 + "OS: " + SystemInfo.operatingSystem + "\n\n"
-                + "PlayerID: " + PlayerService.Instance.Player.player.player_id + "\n\n"
+                + "PlayerID: " + (PlayerService.Instance.Player != null ? PlayerService.Instance.Player.player.player_id : string.Empty) + "\n\n"
                 + "________\n"
             );
 

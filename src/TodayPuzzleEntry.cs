@@ -36,6 +36,9 @@ public class TodayPuzzleEntry : MonoBehaviour
 	{
 		ImageExt.DestroyOverrideSprite(puzzleImage);
 		
+		if(loadCoverImageCoroutine != null)
+			UIManagerScript.Instance.StopCoroutine(loadCoverImageCoroutine);
+
 		if(updatePuzzleDetailCoroutine != null)
 			UIManagerScript.Instance.StopCoroutine(updatePuzzleDetailCoroutine);
 	}

@@ -139,7 +139,7 @@ public class TodayPuzzlePanel : MonoBehaviour
         todayPuzzlePluralLabel.SetActive(manyTodayPuzzles);
 
         if (shouldShowSamplePuzzle) {
-            StartCoroutine(ScrollToFirst());
+            UIManagerScript.Instance.StartCoroutine(ScrollToFirst());
         }
     }
 

@@ -46,7 +46,8 @@ public class TodayPuzzlePopup : MonoBehaviour
                        !CSharpSingleton<PlayerStoreService>.Instance.IsEpisodeUnlocked(puzzle.ID);
         watchAdLabel.SetActive(shouldShowAd);
         playWithoutAdLabel.SetActive(!shouldShowAd);
-        // The continue button is made interactable every time the popup opens.
+        // The continue button is made interactable every time the popup opens; a started puzzle
+        // turns it off.
         continueButton.interactable = true;
         if (!string.IsNullOrEmpty(puzzle.description))
         {
@@ -106,6 +107,8 @@ public class TodayPuzzlePopup : MonoBehaviour
 
     private IEnumerator StartPuzzle()
     {
+        // Off until the popup opens again, so a second tap can't start a second load.
+        continueButton.interactable = false;
         // Waits until the catalog holds the puzzle's title and season before loading it.
         yield return new WaitUntil(() => CSharpSingleton<PuzzleCatalogService>.Instance.GetTitle(puzzle.SubCategoryID) != null && CSharpSingleton<PuzzleCatalogService>.Instance.GetSeason(puzzle.SeasonID) != null);
         yield return UIManagerScript.Instance.StartCoroutine(PuzzleManager.LoadPuzzle(puzzle, "AdSupport"));

@@ -244,25 +244,24 @@ public class XmlParser : MonoBehaviour
 
             string sCoordx = node.Attributes["x"].Value;
             string sCoordy = node.Attributes["y"].Value;
-            // An x range such as "3-7" fills the row fields, so a word's x attribute maps to rows
-            // while cell x maps to columns.
+            // An x range such as "3-7" fills the column fields, as cell x maps to columns.
             if (sCoordx.Contains("-"))
             {
                 string[] coordx = sCoordx.Split(new char[] { '-' });
-                word.start_coordinates.row = int.Parse(coordx[0]);
-                word.end_coordinates.row = int.Parse(coordx[1]);
-                word.start_coordinates.col = int.Parse(sCoordy);
-                word.end_coordinates.col = word.start_coordinates.col;
+                word.start_coordinates.col = int.Parse(coordx[0]);
+                word.end_coordinates.col = int.Parse(coordx[1]);
+                word.start_coordinates.row = int.Parse(sCoordy);
+                word.end_coordinates.row = word.start_coordinates.row;
             }
             // A word with neither coordinate containing "-" keeps default start and end
             // coordinates.
             if (sCoordy.Contains("-"))
             {
                 string[] coordy = sCoordy.Split(new char[] { '-' });
-                word.start_coordinates.col = int.Parse(coordy[0]);
-                word.end_coordinates.col = int.Parse(coordy[1]);
-                word.start_coordinates.row = int.Parse(sCoordx);
-                word.end_coordinates.row = word.start_coordinates.row;
+                word.start_coordinates.row = int.Parse(coordy[0]);
+                word.end_coordinates.row = int.Parse(coordy[1]);
+                word.start_coordinates.col = int.Parse(sCoordx);
+                word.end_coordinates.col = word.start_coordinates.col;
             }
             // These are created here because the class gives them no initial value and later code
             // fills them.

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using CrosswordHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,10 +7,8 @@ using Xunit;
 
 /// <summary>Job 16: the panels only a paid purchase opens, opened on the main scene as that flow would.</summary>
 [Collection("Engine")]
-public class PurchasePanelsTests : EngineTest, IDisposable
+public class PurchasePanelsTests : MainSceneTest
 {
-    public PurchasePanelsTests() => FreshServices();
-
     [Fact]
     public void PassesCompleteFliesTheGainAndWarningLogsInWithFacebook()
     {
@@ -41,25 +38,5 @@ public class PurchasePanelsTests : EngineTest, IDisposable
         Assert.True(Until(() => !ui.IsEnablePurchaseWarningPanel));
         EngineHost.RunUntilIdle(10);
         Assert.Contains(EngineHost.TakeRecords(), r => r.StartsWith("facebook login "));
-    }
-
-    static GameObject Find(string name) => EngineHost.AllObjects.Last(o => o.name == name && o.activeInHierarchy);
-
-    // The game's C# singletons live for the whole process: each test here starts and ends with fresh ones.
-    static void FreshServices()
-    {
-        foreach (Type type in typeof(PlayerService).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(CSharpSingleton<>)))
-        {
-            object instance = type.BaseType.GetProperty("Instance").GetValue(null), fresh = Activator.CreateInstance(type);
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                field.SetValue(instance, field.GetValue(fresh));
-        }
-    }
-
-    public new void Dispose()
-    {
-        base.Dispose();
-        NewDevice();
-        FreshServices();
     }
 }

@@ -203,7 +203,7 @@ public class ServiceTests : EngineTest
     [Fact]
     public void SocialLoginLinksAnUnknownIdAndSwitchesToTheAccountThatHasIt()
     {
-        StartGameServer();
+        string server = StartGameServer();
         PlayerService OnlinePlayer()
         {
             var service = new PlayerService();
@@ -213,6 +213,12 @@ public class ServiceTests : EngineTest
         }
         PlayerService a = OnlinePlayer();
         string idA = a.Player.player.player_id;
+        UseServer("http://127.0.0.1:" + FreePort()); // the lookup fails: the stored account logs in again once the server is back
+        BaseAPI failed = null;
+        a.LoginSocial("facebook", "fb-ann", "token", r => failed = r);
+        Assert.True(Until(() => failed != null) && !failed.Success && !a.IsOnline);
+        UseServer(server);
+        Assert.True(Until(() => a.IsOnline) && a.Player.player.player_id == idA);
         BaseAPI linked = null, again = new APIConnectionCheck();
         a.LoginSocial("facebook", "fb-ann", "token", r => linked = r);
         Assert.True(Until(() => linked != null));
