@@ -10,8 +10,8 @@ using Xunit;
 
 /// <summary>
 /// What the host's screen text doesn't show, on the main scene: My Puzzles' grid cells (job 7),
-/// the canvas scaler in the play area (job 17), the settings' email (job 10) and the daily popup's
-/// continue button (job 4).
+/// a closed store season list (job 8), the canvas scaler in the play area (job 17), the settings'
+/// email (job 10) and the daily popup's continue button (job 4).
 /// </summary>
 [Collection("Engine")]
 public class MainScenePanelsTests : MainSceneTest
@@ -41,6 +41,23 @@ public class MainScenePanelsTests : MainSceneTest
         string[] cells = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).name.Replace("(Clone)", "")).ToArray();
         Assert.Equal(new[] { "BlankCell", "CategoryHeader1", "BlankCell", "The Moss Lantern", "BlankCell", "BlankCell",
             "BlankCell", "CategoryHeader2", "BlankCell", "Foghorn Street", "BlankCell", "BlankCell" }, cells);
+    }
+
+    [Fact]
+    public void AClosedStoreSeasonListNoLongerFollowsThePlayerData()
+    {
+        StartGameServer();
+        var ui = Home();
+        PuzzleCategoryManager.Instance.Category = "c1";
+        PuzzleCategoryManager.Instance.SubCategory = "t1";
+        ui.IsEnablePuzzleStoreSeasonListPanel = true;
+        Assert.True(Until(() => ui.IsEnablePuzzleStoreSeasonListPanel));
+        GameObject footer = ui.puzzleStoreSeasonList.transform.Find("FooterSpacer").gameObject;
+        ui.IsEnablePuzzleStoreSeasonListPanel = false;
+        Assert.True(Until(() => !ui.IsEnablePuzzleStoreSeasonListPanel));
+        PlayerService.Instance.Player.subscription = "monthly"; // as a paid subscription would leave it
+        PlayerService.UpdateLastMyPuzzlesOpenTime();
+        Assert.False(footer.activeSelf);
     }
 
     [Fact]
