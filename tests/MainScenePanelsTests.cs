@@ -16,16 +16,6 @@ using Xunit;
 [Collection("Engine")]
 public class MainScenePanelsTests : MainSceneTest
 {
-    static UIManagerScript Home()
-    {
-        MainScene.Build();
-        var ui = UIManagerScript.Instance;
-        Assert.True(Until(() => ui.IsEnableStartUpPanel && PlayerService.Instance.IsOnline, 20));
-        return ui;
-    }
-
-    static void Click(string name) => Find(name).GetComponent<Button>().onClick.Invoke();
-
     [Fact]
     public void MyPuzzlesPadsEachCategoryToWholeRowsOfThree()
     {

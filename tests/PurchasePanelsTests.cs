@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using CrosswordHost;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,9 +10,7 @@ public class PurchasePanelsTests : MainSceneTest
     public void PassesCompleteFliesTheGainAndWarningLogsInWithFacebook()
     {
         StartGameServer();
-        MainScene.Build();
-        var ui = UIManagerScript.Instance;
-        Assert.True(Until(() => ui.IsEnableStartUpPanel && PlayerService.Instance.IsOnline, 20));
+        var ui = Home();
         int balance = PlayerService.Instance.Player.player.balance.season_pass;
         ui.IsEnableSubscriptionPanel = true;
         Assert.True(Until(() => ui.IsEnableSubscriptionPanel));
@@ -28,13 +23,13 @@ public class PurchasePanelsTests : MainSceneTest
         Assert.Contains("animator PassIcon: Fly", EngineHost.TakeRecords());
         Find("PassIcon").GetComponent<AnimatioEventListener>().OnEventTrigered();
         Assert.True(Until(() => Find("GreenPassesAmount").GetComponent<Text>().text == balance.ToString()));
-        Find("PassesCompleteCloseButton").GetComponent<Button>().onClick.Invoke();
+        Click("PassesCompleteCloseButton");
         Assert.True(Until(() => !ui.IsEnablePurchasePassesCompletePanel));
 
         ui.IsEnablePurchaseWarningPanel = true;
         Assert.True(Until(() => ui.IsEnablePurchaseWarningPanel));
         EngineHost.TakeRecords();
-        Find("WarningFacebookButton").GetComponent<Button>().onClick.Invoke();
+        Click("WarningFacebookButton");
         Assert.True(Until(() => !ui.IsEnablePurchaseWarningPanel));
         EngineHost.RunUntilIdle(10);
         Assert.Contains(EngineHost.TakeRecords(), r => r.StartsWith("facebook login "));
