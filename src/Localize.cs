@@ -6,22 +6,22 @@ public class Localize
     /// </summary>
     public static string GetWord (string key, string defaultValue = null)
     {
-        string resList = defaultValue;
-        var localize = CSVParserScript.Instance.Records;
+        string word = defaultValue;
+        var records = CSVParserScript.Instance.Records;
 
-        if ( localize.ContainsKey(key) )
+        if ( records.ContainsKey(key) )
         {
-            resList = localize[key].ToString();
+            word = records[key].ToString();
         } 
         else 
         {
             ConsoleLog.LogWarning("Missing Localization Key: " + key);
         }
 
-        if ( resList == null )
+        if ( word == null )
         {
-            resList = string.Empty;
+            word = string.Empty;
         }
-        return resList;
+        return word;
     }
 }

@@ -138,7 +138,7 @@ public class MyPuzzlePanelScript : MonoBehaviour
 
         for(int index = 0; index < numberOfBlankObjectAdded; index++)
         {
-            InstantiateBlackObject ();
+            InstantiateBlankObject ();
         }
     }
 
@@ -146,7 +146,7 @@ public class MyPuzzlePanelScript : MonoBehaviour
     /// Parents without keeping the world position so the grid layout places the cell, and resets
     /// scale to one.
     /// </summary>
-    void InstantiateBlackObject()
+    void InstantiateBlankObject()
     {
         GameObject newItem = Instantiate (blankGridCell);
         newItem.SetActive (true);
@@ -197,14 +197,14 @@ public class MyPuzzlePanelScript : MonoBehaviour
     /// </summary>
     void InitializeCategoryTitle(string titleText, int index)
     {
-        InstantiateBlackObject ();
+        InstantiateBlankObject ();
 
         GameObject newItem = Instantiate (myPuzzleCategories[index]);
         newItem.SetActive (true);
         newItem.transform.SetParent (gridLayout.transform, false);
         newItem.transform.localScale = Vector3.one;
 
-        InstantiateBlackObject ();
+        InstantiateBlankObject ();
     }
 
     /// <summary>

@@ -101,7 +101,7 @@ public class NextEpisodePanelScript : MonoBehaviour
     /// Downloads the current puzzle's XML and builds the grid from the response's cached local file
     /// path, read once Send has completed.
     /// </summary>
-    IEnumerator downloadXML(string episodeKey, GameObject myPuzzleGrid)
+    IEnumerator downloadXML(string seasonId, GameObject myPuzzleGrid)
     {
         PuzzleMetadata puzzle = PuzzleCatalogService.Instance.GetEpisode(PuzzleStateService.CurrentPuzzleState.puzzleId);
         DownloadRequest request = new DownloadRequest(puzzle.XMLUrl);

@@ -125,8 +125,8 @@ public class PuzzleCatalogService : CSharpSingleton<PuzzleCatalogService> {
 				titleCategoriesToFetch.Add(FetchTitles(categoryID));
 			}
 			
-			foreach (string seasonId in todayTitleIds) {
-				titleCategoriesToFetch.Add(FetchTitleSeasons(seasonId));
+			foreach (string titleId in todayTitleIds) {
+				titleCategoriesToFetch.Add(FetchTitleSeasons(titleId));
 			}
 
 			// Title and season fetches are handed to RequestManager rather than awaited, so this
@@ -253,7 +253,7 @@ public class PuzzleCatalogService : CSharpSingleton<PuzzleCatalogService> {
 			return new List<PuzzleMetadata>();
 		}
 
-		return catalog.puzzles.Where(season => season.SeasonID == seasonId).ToList();
+		return catalog.puzzles.Where(episode => episode.SeasonID == seasonId).ToList();
 	}
 
 	public PuzzleMetadata GetEpisode(string puzzleId) {

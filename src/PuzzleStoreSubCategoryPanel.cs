@@ -112,11 +112,11 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
             storeSubCatItemUI.LoadingObject.SetActive(false);
         };
 
-        PuzzleTitle categoryEntity = PuzzleCatalogService.Instance.GetTitle(subCategory);
+        PuzzleTitle title = PuzzleCatalogService.Instance.GetTitle(subCategory);
 
         // The item name comes from the localized title, while the icon comes from the catalog
         // title entry.
-        LoadApiDataManager.Instance.DownloadImage(categoryEntity.icon_img, storeSubCatItemUI.CategoryImage, cbAfterLoadImage);
+        LoadApiDataManager.Instance.DownloadImage(title.icon_img, storeSubCatItemUI.CategoryImage, cbAfterLoadImage);
     }
 
     public void OnStoreSubCategoryClick(string category, string subCategory)

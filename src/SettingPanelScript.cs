@@ -50,10 +50,10 @@ public class SettingPanelScript : MonoBehaviour
 
     private void UpdateSubscriptionPrice()
     {
-        Product p = IAPService.Instance.GetProduct(subscriptionID);
-        if(p != null)
+        Product product = IAPService.Instance.GetProduct(subscriptionID);
+        if(product != null)
         {
-            subscriptionPrice.text = p.GetFormatedPricePerMonth(subscriptionMonths);
+            subscriptionPrice.text = product.GetFormatedPricePerMonth(subscriptionMonths);
         }
         else
         {

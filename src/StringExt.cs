@@ -57,8 +57,8 @@ public static class StringExt
         string hexString = String.Empty;
         foreach (char inputHexChar in input)
         {
-            int num = inputHexChar;
-            hexString += num.ToString("X2");
+            int charCode = inputHexChar;
+            hexString += charCode.ToString("X2");
         }
         return hexString;
     }

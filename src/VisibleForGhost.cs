@@ -10,11 +10,11 @@ public class VisibleForGhost : MonoBehaviour
 	{
 		// Listed objects are shown only for a ghost and hidden otherwise. Null entries are
 		// skipped, and the check runs once.
-		foreach (GameObject gameObject in ghostObjects)
+		foreach (GameObject ghostObject in ghostObjects)
 		{
-			if (gameObject != null)
+			if (ghostObject != null)
 			{
-				gameObject.SetActive(InfinityGhost.IsGhost);
+				ghostObject.SetActive(InfinityGhost.IsGhost);
 			}
 		}
 	}

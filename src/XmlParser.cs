@@ -49,8 +49,8 @@ public class GridWord
         string[] position = new string[keyBoardCells.Count];
         for (int i = 0; i < position.Length;i++ )
         {
-            Button obj = keyBoardCells[i].GetComponent<Button>();
-            Vector2 pos=obj.GetComponent<RectTransform>().anchoredPosition;
+            Button button = keyBoardCells[i].GetComponent<Button>();
+            Vector2 pos=button.GetComponent<RectTransform>().anchoredPosition;
             position[i] = pos.x + "/" + pos.y + "&"  +keyBoardCells[i].GetComponent<InputKeyboardKey>().keyValue;
         }
         keyboardKeys = position;
@@ -209,30 +209,30 @@ public class XmlParser : MonoBehaviour
         foreach (XmlNode node in nodeclue)
         {
             // Clues before any title default to Down (false).
-            bool flag = false;
+            bool isAcross = false;
             foreach (XmlNode cnode in node.ChildNodes)
             {
                 if (cnode.Name == "title")
                 {
                     if (cnode.InnerText == "Across")
                     {
-                        flag = true;
+                        isAcross = true;
                     }
                     else if (cnode.InnerText == "Down")
                     {
-                        flag = false;
+                        isAcross = false;
                     }
                 }
                 if (cnode.Name == "clue")
                 {
-                    QuationClass obj = new QuationClass();
-                    obj.quation = cnode.InnerText;
+                    QuationClass clue = new QuationClass();
+                    clue.quation = cnode.InnerText;
                     // Missing number or word attributes throw.
-                    obj.number = cnode.Attributes["number"].Value;
-                    obj.word_id = cnode.Attributes["word"].Value;
-                    obj.IsHorizontal = flag;
+                    clue.number = cnode.Attributes["number"].Value;
+                    clue.word_id = cnode.Attributes["word"].Value;
+                    clue.IsHorizontal = isAcross;
 
-                    gridquations.Add(obj);
+                    gridquations.Add(clue);
                 }
 
             }
