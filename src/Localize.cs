@@ -11,7 +11,7 @@ public class Localize
 
         if ( records.ContainsKey(key) )
         {
-            word = records[key].ToString();
+            word = records[key];
         } 
         else 
         {

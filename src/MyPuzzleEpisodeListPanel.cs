@@ -74,7 +74,7 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
     {
         pendingEpisodeItem = null;
         GameObject newListItem = Instantiate(myPuzzleEpisodeItem);
-        MyEpisodeListItem uiItem = newListItem.GetComponent<MyEpisodeListItem> () as MyEpisodeListItem;
+        MyEpisodeListItem uiItem = newListItem.GetComponent<MyEpisodeListItem> ();
 
         var title = PuzzleCategoryManager.Instance.GetEpisodeTitle(episodeKey);
         uiItem.Title.text = title;
@@ -173,7 +173,6 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
             }
             else 
             {
-                PuzzleMetadata puzzle = CSharpSingleton<PuzzleCatalogService>.Instance.GetEpisode(EpisodeKey);
                 GameManagerScript.Instance.GenerateGrid(EpisodeKey, this.gameObject);
             }
         } 
@@ -279,9 +278,6 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
         if (!UIManagerScript.Instance.IsEnableProgressPanel) {
             UIManagerScript.Instance.IsEnableProgressPanel = true;
         }
-        string cat_dict_id = PuzzleCategoryManager.Instance.Category;
-        string subCat_dict_id = PuzzleCategoryManager.Instance.SubCategory;
-        string season_dict_id = PuzzleCategoryManager.Instance.Season;
         List<PuzzleMetadata> ep = CSharpSingleton<PuzzleCatalogService>.Instance.GetEpisodes (PuzzleCategoryManager.Instance.Season);
         if (ep == null || ep.Count == 0) {
             yield return StartCoroutine (CSharpSingleton<PuzzleCatalogService>.Instance.FetchSeasonEpisodes (PuzzleCategoryManager.Instance.Season));          

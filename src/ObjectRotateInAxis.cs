@@ -17,8 +17,6 @@ public class ObjectRotateInAxis : MonoBehaviour
 	
 	void Update ()
     {
-        Vector3 rot = transform.localRotation.eulerAngles;
-      
         if (objectRotationAxis== Steering.yAxis)//y-axis
         {
             transform.Rotate(Vector3.up * Time.deltaTime * rotationSpeed);

@@ -163,8 +163,7 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
         string seasonTitle = PuzzleCategoryManager.Instance.GetSeasonTitle(seasonKey);
         PuzzleTitleSeason season = PuzzleCatalogService.Instance.GetSeason(seasonKey);
 
-        GameObject storeTempObj;
-        storeTempObj = GameObject.Instantiate(storeSeasonItem) as GameObject;
+        GameObject storeTempObj = GameObject.Instantiate(storeSeasonItem);
         storeTempObj.name = seasonTitle;
         storeTempObj.SetActive(true);
         storeTempObj.transform.SetParent(gridLayout.transform, false);

@@ -91,8 +91,7 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
 
     private void InitializeStoreSubCategory(string category, string subCategory)
     {
-        GameObject storeTempObj;
-        storeTempObj = GameObject.Instantiate(storeSubCategoryItem) as GameObject;
+        GameObject storeTempObj = GameObject.Instantiate(storeSubCategoryItem);
         string titleKey = PuzzleCategoryManager.Instance.GetSubCategoryTitle(subCategory);
         storeTempObj.name = titleKey;
         storeTempObj.SetActive(true);

@@ -73,7 +73,7 @@ public class TodayPuzzlePopup : MonoBehaviour
         {
             // An ad is shown only if one is needed and already loaded; otherwise the puzzle starts
             // at once and the skip reason is logged.
-            UnityAdsManager.Instance.WatchAd(new Action<ShowResult>(HandleUnityAdsResult), "AdSupport");
+            UnityAdsManager.Instance.WatchAd(HandleUnityAdsResult, "AdSupport");
         }
         else
         {

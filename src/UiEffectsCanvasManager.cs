@@ -38,7 +38,7 @@ public class UiEffectsCanvasManager : Singleton<UiEffectsCanvasManager>
         // The counter is shown before the icon flies. It is hidden again only when the shown
         // amount matches the player's season pass balance.
         AlphaGreenObject = 1;
-        GameObject iconPass = Instantiate(iconPassPrefab, startPosition, Quaternion.identity) as GameObject;
+        GameObject iconPass = Instantiate(iconPassPrefab, startPosition, Quaternion.identity);
         iconPass.transform.SetParent(iconPassParent);
         iconPass.transform.localScale = Vector3.one;
         iconPass.gameObject.SetActive(true);

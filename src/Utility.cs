@@ -7,12 +7,11 @@ public class Utility{
     /// </summary>
     public static string TrimDoubleQuote(string str)
     {
-        return str.ToString().Trim('"');
+        return str.Trim('"');
     }
 
     public static string[] GetArray(string dataString, char seperator)
     {
-        string[] data = dataString.Split(seperator);
-        return data;
+        return dataString.Split(seperator);
     }
 }
