@@ -24,7 +24,7 @@ public class BySeasonPanelScript : MonoBehaviour
     public void OnCloseButtonClick()
     {
         UIManagerScript.Instance.IsEnableBySeasonPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     public void OnMonthToMonthSubscriptionButtonClick()

@@ -64,7 +64,7 @@ public class CellScript : MonoBehaviour {
         // Get Hrizotal Word from current selected cell
         if (selectedCellWordHorizotalKey == GridInteraction.Instance.currentSelectedWord.word_id && !isSelectedCellWordhorizotalFilled && InputText.text != string.Empty && !this.isHintCell)
         {
-            AudioManager.Instance.PlayAudioClip("removetile", 1.00f);
+            AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_remove_tile, 1.00f);
             this.InputText.text = string.Empty;
             this.isFilled = false;
             this.DisableRelatedKeyBoardKeysFromAllWords(this.transform);

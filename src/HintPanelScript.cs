@@ -25,7 +25,7 @@ public class HintPanelScript : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change, 1f);
 
         string hintText1 = string.Empty;
         string hintText2 = string.Empty;
@@ -117,7 +117,7 @@ public class HintPanelScript : MonoBehaviour
         // The analytics event fires as soon as the share call returns, whatever its outcome.
         MSP_FacebookShareScript.Instance.PostWithAuthCheck_Hint ();
         // Analytics
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent ("Player taps ask a friend hint.", null);
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent (ANALYTIC_EVENT_NAMES.hints_askafriend, null);
     }
 
     /// <summary>
@@ -137,8 +137,8 @@ public class HintPanelScript : MonoBehaviour
         // that role to GAMEPLAY_BACK.
         UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
         UIManagerScript.Instance.IsEnablePuzzleHintPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         // Analytics
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent ("Player taps cancel on hint screen.", null);
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent (ANALYTIC_EVENT_NAMES.hints_cancel, null);
     }
 }

@@ -140,7 +140,7 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
 
     public void OnEpisodeClick(string categoryKey, string subCategoryKey, string seasonKey, string EpisodeKey, MyEpisodeListItem uiItem = null)
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         PuzzleCategoryManager.Instance.Episode = EpisodeKey;
         // Kept so that OnPurchaseSeasonComplete can clear this item's lock mark. Only the last
         // tapped item is kept.
@@ -228,20 +228,20 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
         if (!UIManagerScript.Instance.IsEnableProgressPanel) {
             UIManagerScript.Instance.IsEnableProgressPanel = true;
         }
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnablePuzzleEpisodeListPanel = false;
         UIManagerScript.Instance.BackToPrevious();
     }
 
     public void OnSettingButtonClick()
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableSettingPanel = true;
     }
 
     public void OnPuzzleStoreButtonClick()
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         if (!UIManagerScript.Instance.IsEnableProgressPanel) {
             UIManagerScript.Instance.IsEnableProgressPanel = true;
         }
@@ -257,7 +257,7 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
         if (!UIManagerScript.Instance.IsEnableProgressPanel) {
             UIManagerScript.Instance.IsEnableProgressPanel = true;
         }
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleEpisodeListPanel = false;
         UIManagerScript.Instance.IsEnableProgressPanel = false;
@@ -265,7 +265,7 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
 
     public void OnResumeButtonClick()
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         GameManagerScript.Instance.ResumeGame (PuzzleStateService.LastPlayedPuzzleId, this.gameObject);
     }
 
@@ -283,7 +283,7 @@ public class MyPuzzleEpisodeListPanel : MonoBehaviour
             yield return StartCoroutine (CSharpSingleton<PuzzleCatalogService>.Instance.FetchSeasonEpisodes (PuzzleCategoryManager.Instance.Season));          
         }
         LoadEpisodes();
-        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change, 1f);
 
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }

@@ -73,7 +73,7 @@ public class MyPuzzlePanelScript : MonoBehaviour
 
         LoadCategories();
 
-        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
@@ -222,7 +222,7 @@ public class MyPuzzlePanelScript : MonoBehaviour
         PuzzleCategoryManager.Instance.SubCategory = subCategory;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = false;
         UIManagerScript.Instance.IsEnablePuzzleSeasonList = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
 
         string subCategoryTitle = PuzzleCategoryManager.Instance.GetSubCategoryTitle (subCategory);
         // The event name embeds the lower-cased title; for example, "Drama" yields "Player taps
@@ -240,19 +240,19 @@ public class MyPuzzlePanelScript : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     public void OnPuzzleStoreButtonClick()
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
 
         if (!UIManagerScript.Instance.IsEnableProgressPanel)
         {
@@ -276,13 +276,13 @@ public class MyPuzzlePanelScript : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
     public void OnResumeButtonClick()
     {
         GameManagerScript.Instance.ResumeGame (PuzzleStateService.LastPlayedPuzzleId, gameObject);
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 }

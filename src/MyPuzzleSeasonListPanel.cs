@@ -96,7 +96,7 @@ public class MyPuzzleSeasonListPanel : MonoBehaviour
         }
 
         Helper.SetGridHeight (gridLayout, scrollContent, -1);
-        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
         UIManagerScript.Instance.PutToBack(this.gameObject);
     }
@@ -150,7 +150,7 @@ public class MyPuzzleSeasonListPanel : MonoBehaviour
     /// </summary>
     public void OnSeasonClick(string category, string subCategory, string seasonKey)
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = true;
         PuzzleCategoryManager.Instance.Category = category;
         PuzzleCategoryManager.Instance.SubCategory = subCategory;
@@ -171,13 +171,13 @@ public class MyPuzzleSeasonListPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = true;
         UIManagerScript.Instance.IsEnablePuzzleSeasonList = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     public void OnPuzzleStoreButtonClick()
@@ -187,7 +187,7 @@ public class MyPuzzleSeasonListPanel : MonoBehaviour
             UIManagerScript.Instance.IsEnableProgressPanel = true;
         }
 
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         // As on the my-puzzles panel, the store opens on the first catalog category.
         PuzzleCategoryManager.Instance.Category = PuzzleCatalogService.Instance.Categories [0].CategoryID;
         UIManagerScript.Instance.IsEnablePuzzleSeasonList = false;
@@ -204,14 +204,14 @@ public class MyPuzzleSeasonListPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleSeasonList = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
     public void OnResumeButtonClick()
     {
         GameManagerScript.Instance.ResumeGame (PuzzleStateService.LastPlayedPuzzleId, gameObject);
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     /// <summary>

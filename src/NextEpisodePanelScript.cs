@@ -93,7 +93,7 @@ public class NextEpisodePanelScript : MonoBehaviour
         }
         PlayMedia (isComplete);
         
-        AudioManager.Instance.PlayAudioClip("swoosh", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change, 1f);
         yield return null;
     }
 
@@ -159,7 +159,7 @@ public class NextEpisodePanelScript : MonoBehaviour
         // Hands the back key back to gameplay before closing.
         UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
         UIManagerScript.Instance.IsEnableNextEpisodePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 
     /// <summary>
@@ -168,26 +168,26 @@ public class NextEpisodePanelScript : MonoBehaviour
     /// </summary>
     private void SendAnalytic(string titleName, string seasonName, string episodeName)
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Players completes the puzzle correctly.", null);
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.puzzle_completion, null);
 
         Dictionary<string, object> completionData = new Dictionary<string, object>();
         completionData.Add("TV SHOW", titleName);
         completionData.Add("SEASON", seasonName);
         completionData.Add("EPISODE", episodeName);
 
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player completes a puzzle, and this returns the puzzle that was completed.", completionData);
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.puzzle_completion_title, completionData);
     }
 
     void PlayMedia (bool isComplete)
     {
         if (isComplete)
         {
-            AudioManager.Instance.PlayAudioClip("puzzlecomplete_correct", 1f);
+            AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_puzzle_corrent, 1f);
             episodeCompleteAnimator.SetTrigger("episodeAnimation");
         }
         else
         {
-            AudioManager.Instance.PlayAudioClip("puzzlecomplete_incorrect", 1f);
+            AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_puzzle_incorrect, 1f);
             episodeCompleteAnimator.SetTrigger("idle");
         }
     }

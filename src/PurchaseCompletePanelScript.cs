@@ -52,6 +52,6 @@ public class PurchaseCompletePanelScript : MonoBehaviour
     public void OnCloseButtonClick()
     {
         UIManagerScript.Instance.IsEnablePurchaseCompletePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
     }
 }

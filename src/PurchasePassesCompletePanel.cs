@@ -100,7 +100,7 @@ public class PurchasePassesCompletePanel : MonoBehaviour
     public void OnCloseClicked()
     {
         UIManagerScript.Instance.IsEnablePurchasePassesCompletePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress", 1f);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress, 1f);
         UiEffectsCanvasManager.Instance.AlphaGreenObject = 0f;
     }
 

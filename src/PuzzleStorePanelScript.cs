@@ -32,7 +32,7 @@ public class PuzzleStorePanelScript : MonoBehaviour
         UIManagerScript.Instance.backPanelName = this.gameObject.name;
 
         PuzzleManager.SetResumeEpisodeName(homeButton, resumeButton, resumeButtonText);
-        AudioManager.Instance.PlayAudioClip("swoosh");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change);
     }
 
     // Update is called once per frame
@@ -99,7 +99,7 @@ public class PuzzleStorePanelScript : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStorePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
@@ -107,7 +107,7 @@ public class PuzzleStorePanelScript : MonoBehaviour
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnMyPuzzleButtonClick()
@@ -119,9 +119,9 @@ public class PuzzleStorePanelScript : MonoBehaviour
 
         UIManagerScript.Instance.IsEnablePuzzleStorePanel = false;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("People tap my puzzles from store area.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.store_mypuzzles);
     }
 
     public void OnHomeButtonClick()
@@ -133,7 +133,7 @@ public class PuzzleStorePanelScript : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStorePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
@@ -149,6 +149,6 @@ public class PuzzleStorePanelScript : MonoBehaviour
             GameManagerScript.Instance.ResumeGame(PuzzleStateService.LastPlayedPuzzleId, this.gameObject);
         }
 
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 }

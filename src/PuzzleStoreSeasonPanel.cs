@@ -131,7 +131,7 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
         }
 
         Helper.SetGridHeight(gridLayout, scrollContent, -1);
-        AudioManager.Instance.PlayAudioClip("swoosh");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change);
     }
 
     /// <summary>
@@ -219,7 +219,7 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
 	    // Remembered before any early return so the purchase callback knows which item to update.
 	    pendingPurchaseItem = uiItem;
 	    
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
         // Owned seasons open straight to the episode list with no confirm dialog.
         if (PlayerStoreService.Instance.IsSeasonPurchased(seasonKey) || PlayerService.Instance.Player.IsSubscribed)
@@ -328,13 +328,13 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
         UIManagerScript.Instance.IsEnablePuzzleStoreCategoryPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStoreSeasonListPanel = false;
 
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnMyPuzzleButtonClick()
@@ -346,9 +346,9 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnablePuzzleStoreSeasonListPanel = false;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("People tap my puzzles from store area.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.store_mypuzzles);
     }
 
     public void OnSubscriptionButtonClick()
@@ -366,13 +366,13 @@ public class PuzzleStoreSeasonPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStoreSeasonListPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
     public void OnResumeButtonClick()
     {
         GameManagerScript.Instance.ResumeGame(PuzzleStateService.LastPlayedPuzzleId, this.gameObject);
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 }

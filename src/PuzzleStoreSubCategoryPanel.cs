@@ -134,17 +134,17 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStoreCategoryPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
         UIManagerScript.Instance.IsEnableProgressPanel = false;
 
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps back button from tv show categories.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.store_back);
     }
 
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnMyPuzzleButtonClick()
@@ -156,9 +156,9 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnablePuzzleStoreCategoryPanel = false;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
 
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("People tap my puzzles from store area.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.store_mypuzzles);
     }
 
     public void OnHomeButtonClick()
@@ -170,14 +170,14 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
 
         UIManagerScript.Instance.IsEnableStartUpPanel = true;
         UIManagerScript.Instance.IsEnablePuzzleStoreCategoryPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 
     public void OnResumeButtonClick()
     {
         GameManagerScript.Instance.ResumeGame(PuzzleStateService.LastPlayedPuzzleId, this.gameObject);
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     /// <summary>
@@ -194,7 +194,7 @@ public class PuzzleStoreSubCategoryPanel : MonoBehaviour
 
         LoadStoreSubCategory();
 
-        AudioManager.Instance.PlayAudioClip("swoosh");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change);
         UIManagerScript.Instance.IsEnableProgressPanel = false;
     }
 }

@@ -16,7 +16,7 @@ public class SeasonCompletePanelScript : MonoBehaviour
         // enable.
         seasonCompeteAnimation.Play("idle", -1, 0);
         seasonCompeteAnimation.SetTrigger("seasonAnim");
-        AudioManager.Instance.PlayAudioClip("swoosh");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change);
 
         StartCoroutine(LoadImageAndTitle());
     }
@@ -73,6 +73,6 @@ public class SeasonCompletePanelScript : MonoBehaviour
         // Hands Escape handling back to gameplay once this panel closes.
         UIManagerScript.Instance.backPanelName = "GAMEPLAY_BACK";
         UIManagerScript.Instance.IsEnableSeasonCompletePanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 }

@@ -63,7 +63,7 @@ public class SettingPanelScript : MonoBehaviour
     
     private void InitializeStastitics()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps the settings button. Can occur from multiple screens.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_tap);
 
         // Both buttons are hidden first so exactly one of them ends up active.
         facebookLoginButton.SetActive(false);
@@ -87,7 +87,7 @@ public class SettingPanelScript : MonoBehaviour
 
     public void OnSubscribeButtonClicked()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps subscription button in settings.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_subscription);
 
         UIManagerScript.Instance.subscriptionPanel.SetCurrentState(State.Subscription);
         UIManagerScript.Instance.IsEnableSubscriptionPanel = true;
@@ -98,7 +98,7 @@ public class SettingPanelScript : MonoBehaviour
     {
         if (!SA_Singleton<SPFacebook>.instance.IsLoggedIn)
         {
-            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps to login to facebook.");
+            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_loginfacebook);
 
             // The screen name is set before Login(false) starts the login flow.
             MSP_FacebookShareScript.Instance.postingScreenName = "settingLogin";
@@ -108,14 +108,14 @@ public class SettingPanelScript : MonoBehaviour
 
     public void OnRestorePurchaseButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps restore purchase button in settings.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_restorepurchase);
     }
 
     public void OnChangeFbAccountButtonClick()
     {
         if (SA_Singleton<SPFacebook>.instance.IsLoggedIn)
         {
-            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps to logout of facebook.");
+            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_logoutfacebook);
             // The outgoing user id is kept before Logout is called.
             MSP_FacebookShareScript.Instance.oldUserID = MSP_FacebookShareScript.Instance.UserID;
             SA_Singleton<SPFacebook>.instance.Logout();
@@ -128,7 +128,7 @@ public class SettingPanelScript : MonoBehaviour
     public void OnCloseButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnVolumeSliderClick()
@@ -144,16 +144,16 @@ public class SettingPanelScript : MonoBehaviour
         {
             AudioManager.Instance.IsSound = true;
             soundToggle.value = 1;
-            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps the max button in settings.");
+            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.setting_max);
         }
         else
         {
             AudioManager.Instance.IsSound = false;
             soundToggle.value = 0;
-            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("Player taps the mute button in settings.");
+            UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.settings_mute);
         }
         AudioManager.Instance.AudioVolume = soundToggle.value;
-        AudioManager.Instance.PlayAudioClip("placetile");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_unmute);
     }
 
     public void OnEmailUsClick()

@@ -136,12 +136,12 @@ public class StartUpPanel : MonoBehaviour
     public void OnSettingButtonClick()
     {
         UIManagerScript.Instance.IsEnableSettingPanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnPuzzleStoreButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("On the main page, when players go to the store.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.main_store_tap);
         // Opens the store on the first catalog category, so the catalog must hold at least one
         // category.
         PuzzleCategoryManager.Instance.Category = CSharpSingleton<PuzzleCatalogService>.Instance.Categories[0].CategoryID;
@@ -156,7 +156,7 @@ public class StartUpPanel : MonoBehaviour
 
     public void OnMyPuzzleButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("People tap the my puzzles button from the main menu.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.main_mypuzzles);
         // The progress panel is switched on only if it is not already on.
         if (!UIManagerScript.Instance.IsEnableProgressPanel)
         {
@@ -164,20 +164,20 @@ public class StartUpPanel : MonoBehaviour
         }
         UIManagerScript.Instance.IsEnableStartUpPanel = false;
         UIManagerScript.Instance.IsEnableMyPuzzlePanel = true;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
         PlayerService.UpdateLastMyPuzzlesOpenTime();
     }
 
     public void OnResumeButtonClick()
     {
         GameManagerScript.Instance.ResumeGame(PuzzleStateService.LastPlayedPuzzleId, gameObject);
-        AudioManager.Instance.PlayAudioClip("buttonpress");
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("People tap the resume button from main.");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.main_resume);
     }
 
     public void OnHomeButtonClick()
     {
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     private IEnumerator LoadStartUpData()

@@ -171,9 +171,9 @@ public class SubscriptionPanelScript : MonoBehaviour
 
     public void OnCloseButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the subscription model popup, tracks taps on the cancel button (top right).");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.subscription_cancel_tap);
         UIManagerScript.Instance.IsEnableSubscriptionPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void HideAllTabs()
@@ -184,19 +184,19 @@ public class SubscriptionPanelScript : MonoBehaviour
 
     public void OnMonthToMonthSubscriptionButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the subscription model popup, tracks taps on monthly option.");
-        AudioManager.Instance.PlayAudioClip("applause");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.subscription_month_tap);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_purchase_complete);
     }
 
     public void OnSixMonthsSubscriptionButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the subscription model popup, tracks taps on biannual (6 month) option.");
-        AudioManager.Instance.PlayAudioClip("applause");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.subscription_biannual_tap);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_purchase_complete);
     }
 
     public void OnOneYearSubscriptionButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the subscription model popup, tracks taps on annual (1 year) option.");
-        AudioManager.Instance.PlayAudioClip("applause");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.subscription_annual_tap);
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_purchase_complete);
     }
 }

@@ -123,6 +123,6 @@ public class TodayPuzzleEntry : MonoBehaviour
 		TodayPuzzlePopup.SetPuzzle(puzzle);
 		UIManagerScript.Instance.IsEnableAdSupportPanel = true;
 	
-		UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("On the main page, when players tap the daily.", null);
+		UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.main_daily_tap, null);
 	}
 }

@@ -57,18 +57,18 @@ public class TodayPuzzlePopup : MonoBehaviour
         {
             description.text = Localize.GetWord("daily_adwarning_default", "Geekwords provides a daily custom puzzle based on geek culture. In order to continue development we must make money. You can support us directly with your money<comma> or by watching ads whenever you play the daily.");
         }
-        AudioManager.Instance.PlayAudioClip("swoosh");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_screen_change);
     }
 
     public void OnCloseButtonClick()
     {
         UIManagerScript.Instance.IsEnableAdSupportPanel = false;
-        AudioManager.Instance.PlayAudioClip("buttonpress");
+        AudioManager.Instance.PlayAudioClip(AUDIO_CLIP_NAMES.audio_buttonPress);
     }
 
     public void OnWatchVideoButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the popup from the main page daily, the player agrees to watch the ad and play the daily.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.daily_popup_button_puzzle_tap);
         if (shouldShowAd && UnityAdsManager.Instance.IsLoaded)
         {
             // An ad is shown only if one is needed and already loaded; otherwise the puzzle starts
@@ -78,10 +78,10 @@ public class TodayPuzzlePopup : MonoBehaviour
         else
         {
             UIManagerScript.Instance.StartCoroutine(StartPuzzle());
-            var message = string.Format("Player skip ads watching from {0} (ads not loaded).", "AdSupport");
+            var message = string.Format(ANALYTIC_EVENT_NAMES.ads_not_loaded_skipped, "AdSupport");
             if (!shouldShowAd)
             {
-                message = string.Format("Player skip ads watching from {0} (puzzle unlocked).", "AdSupport");
+                message = string.Format(ANALYTIC_EVENT_NAMES.ads_watched_skipped, "AdSupport");
             }
             UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(message);
         }
@@ -101,7 +101,7 @@ public class TodayPuzzlePopup : MonoBehaviour
             case ShowResult.Failed:
                 break;
         }
-        var message = string.Format("Player finished watching Ads, with result {0}", result.ToString().ToLower());
+        var message = string.Format(ANALYTIC_EVENT_NAMES.finished_watch_ads, result.ToString().ToLower());
         UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(message);
     }
 
@@ -117,7 +117,7 @@ public class TodayPuzzlePopup : MonoBehaviour
 
     public void OnKillAdsForeverButtonClick()
     {
-        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent("In the popup from the main page daily, the player taps the subscription button for the daily.");
+        UnityAnalyticManagerScript.Instance.SetAnalyticCustomEvent(ANALYTIC_EVENT_NAMES.daily_popup_button_subscribe_tap);
         // Selects the subscription tab before enabling the store panel, so the tab is shown on its
         // first render.
         UIManagerScript.Instance.subscriptionPanel.SetCurrentState(State.Subscription);
