@@ -6,7 +6,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>One test per job of shared/jobs.md, through the host process and its typed commands.</summary>
+/// <summary>What the game offers from the start to notifications, through the host process and its typed commands.</summary>
 public class HostJobTests
 {
     static int PlayerCount(HostRunner runner)
@@ -25,7 +25,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job1_StartPlaysTheSplashThenShowsHomeWithTodaysPuzzles()
+    public void StartPlaysTheSplashThenShowsHomeWithTodaysPuzzles()
     {
         using var runner = new HostRunner();
         string screen = runner.Run("screen");
@@ -75,7 +75,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job2_WelcomeAsGuestIsRememberedAndLinksPrivacyAndTerms()
+    public void WelcomeAsGuestIsRememberedAndLinksPrivacyAndTerms()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("screen", "click PrivacyButton", "click TermsButton", "click GuestButton", "screen"));
@@ -87,7 +87,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job3_HomeShowsBalanceBadgeFreeBubbleAndNewSeasonsOpenTheirTitle()
+    public void HomeShowsBalanceBadgeFreeBubbleAndNewSeasonsOpenTheirTitle()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click GuestButton", "screen", "click MyPuzzlesButton", "click HomeButton", "screen",
@@ -101,7 +101,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job4_TodaysPuzzlePlaysAfterTheAdThenWithoutAndKillAdsOpensSubscriptions()
+    public void TodaysPuzzlePlaysAfterTheAdThenWithoutAndKillAdsOpensSubscriptions()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click TodayPuzzle 2", "screen", "click PlayDailyButton", "screen", "click BackButton",
@@ -116,7 +116,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job9_SubscriptionPanelTabsShowTheirPriceTagsAndInformation()
+    public void SubscriptionPanelTabsShowTheirPriceTagsAndInformation()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click PassesButton", "screen", "click SubscriptionTab", "click InfoButton", "click MonthlyButton", "screen"));
@@ -133,7 +133,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job10_SettingsSoundOffStaysOffAndEmailUsCarriesThePlayerId()
+    public void SettingsSoundOffStaysOffAndEmailUsCarriesThePlayerId()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click GuestButton", "click SettingsButton", "screen", "click SoundToggle", "click EmailUsButton",
@@ -153,7 +153,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job11_RatingFiveStarsOpensTheStoreFewerAskToEmailUs()
+    public void RatingFiveStarsOpensTheStoreFewerAskToEmailUs()
     {
         using var r = new HostRunner();
         string five = HostRunner.LastScreen(r.Run(SolveGreenDoor.Append("click Star5").Append("screen").ToArray()));
@@ -170,7 +170,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job12_ServerStoppedShowsTheBannerUntilItIsBackAndTheRequestIsRetried()
+    public void ServerStoppedShowsTheBannerUntilItIsBackAndTheRequestIsRetried()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run((Action)r.StopServer, "click TodayPuzzle 2", "click PlayDailyButton", "wait 2.5",
@@ -182,7 +182,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job13_MaintenanceShowsTheAlertAndStopsRequestsUntilAResumeRefetchesTheConfig()
+    public void MaintenanceShowsTheAlertAndStopsRequestsUntilAResumeRefetchesTheConfig()
     {
         using var r = new HostRunner();
         SetMaintenance(r, true);
@@ -196,7 +196,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job14_FacebookLoginLinksTheAccountAndASecondDeviceSwitchesToIt()
+    public void FacebookLoginLinksTheAccountAndASecondDeviceSwitchesToIt()
     {
         using var r = new HostRunner { FacebookUser = "Ann Lee" };
         string first = HostRunner.LastScreen(r.Run("click WelcomeFacebookButton", "click SettingsButton", "screen"));
@@ -211,7 +211,7 @@ public class HostJobTests
     }
 
     [Fact]
-    public void Job15_PushesAreLoggedAndTheDailyPuzzleNotificationsScheduled()
+    public void PushesAreLoggedAndTheDailyPuzzleNotificationsScheduled()
     {
         using var r = new HostRunner();
         string s = HostRunner.LastScreen(r.Run("push New puzzle today", "screen"));

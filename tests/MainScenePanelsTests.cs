@@ -9,9 +9,9 @@ using Xunit;
 #pragma warning disable CS0618 // PuzzleMetadata's [Obsolete] fields are the server's field names.
 
 /// <summary>
-/// What the host's screen text doesn't show, on the main scene: My Puzzles' grid cells (job 7),
-/// a closed store season list (job 8), the canvas scaler in the play area (job 17), the settings'
-/// email (job 10) and the daily popup's continue button (job 4).
+/// What the host's screen text doesn't show, on the main scene: My Puzzles' grid cells, a closed
+/// store season list, the canvas scaler in the play area, the settings' email and the daily
+/// popup's continue button.
 /// </summary>
 [Collection("Engine")]
 public class MainScenePanelsTests : MainSceneTest

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 5-8 and 17 of shared/jobs.md, through the host process and its typed commands.</summary>
+/// <summary>Playing, hints, My Puzzles, the store and the play area's orientation, through the host process and its typed commands.</summary>
 public class PlayJobTests
 {
     // The Green Door (p1, today's first-time puzzle): across CORAL, EASEL, TUNIC on rows 1, 3, 5;
@@ -45,7 +45,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job5_SolveAPuzzleAcrossARestartToTheNextEpisode()
+    public void SolveAPuzzleAcrossARestartToTheNextEpisode()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run(Steps(OpenGreenDoor, Type("CORLA"), "screen",
@@ -69,7 +69,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job6_HintsPlaceATileAfterAnAdRemoveThreeKeysAndAskAFriend()
+    public void HintsPlaceATileAfterAnAdRemoveThreeKeysAndAskAFriend()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run(Steps(OpenGreenDoor, "screen", "click HintButton", "click OneTileButton", "screen",
@@ -87,7 +87,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job7_MyPuzzlesToAnEpisodeThenResumeIt()
+    public void MyPuzzlesToAnEpisodeThenResumeIt()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click MyPuzzlesButton", "screen", "click The Moss Lantern", "click First Light", "screen",
@@ -102,7 +102,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job8_BuyASeasonWithAPassThatStaysOwnedAfterARestart()
+    public void BuyASeasonWithAPassThatStaysOwnedAfterARestart()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run("click StoreButton", "click The Moss Lantern", "click BuyButton 2", "screen",
@@ -120,7 +120,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job17_PlayAreaFollowsTheDeviceToLandscapeAndBack()
+    public void PlayAreaFollowsTheDeviceToLandscapeAndBack()
     {
         using var r = new HostRunner();
         string[] s = HostRunner.Screens(r.Run(Steps("rotate landscape", "screen", OpenGreenDoor, "click HintButton", "screen",

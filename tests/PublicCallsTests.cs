@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 18: public calls src never makes itself (SPFacebookAnalytics, SocialNetworkManager, StringExt, ListExt).</summary>
+/// <summary>Public calls src never makes itself (SPFacebookAnalytics, SocialNetworkManager, StringExt, ListExt).</summary>
 [Collection("Engine")]
 public class PublicCallsTests : EngineTest
 {

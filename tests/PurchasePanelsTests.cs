@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 16: the panels only a paid purchase opens, opened on the main scene as that flow would.</summary>
+/// <summary>The panels only a paid purchase opens, opened on the main scene as that flow would.</summary>
 [Collection("Engine")]
 public class PurchasePanelsTests : MainSceneTest
 {
