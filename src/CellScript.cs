@@ -57,10 +57,6 @@ public class CellScript : MonoBehaviour {
             }
         }
 
-        CellScript coursorCurrentSelectedCell = GridInteraction.Instance.currentSelectedCell.GetComponent<CellScript>();
-        string cursorselectedCellWordHorizotalKey = GridInteraction.Instance.GetWordIdFromCell(coursorCurrentSelectedCell.transform, true);
-        GridWord cursorselectedCellWordHorizotal = GameManagerScript.Instance.GetWord(cursorselectedCellWordHorizotalKey); 
-
         // Get Hrizotal Word from current selected cell
         if (selectedCellWordHorizotalKey == GridInteraction.Instance.currentSelectedWord.word_id && !isSelectedCellWordhorizotalFilled && InputText.text != string.Empty && !this.isHintCell)
         {
