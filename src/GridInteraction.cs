@@ -79,16 +79,7 @@ public class GridInteraction : MonoBehaviour
         {
             return;
         }
-        CellScript cell = null;
-        foreach (Transform wordCell in word.wordCells)
-        {
-            CellScript cellScript = wordCell.GetComponent<CellScript>();
-            if (cellScript.CanEdit && cellScript.InputText.text == string.Empty)
-            {
-                cell = cellScript;
-                break;
-            }
-        }
+        CellScript cell = GetHintCell();
         if (cell == null)
         {
             return;
@@ -101,8 +92,8 @@ public class GridInteraction : MonoBehaviour
     }
 
     /// <summary>
-    /// The selected word's first empty editable cell, which a one-tile hint fills; null when there is
-    /// none.
+    /// The selected word's first empty editable cell, which a key or a one-tile hint fills; null when
+    /// there is none.
     /// </summary>
     public CellScript GetHintCell()
     {
